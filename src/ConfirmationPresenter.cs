@@ -1,0 +1,41 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System;
+
+public class ConfirmationPresenter : MonoBehaviour {
+
+    [Header("References")]
+    public Text QuestionText;
+    public Text ConfirmText;
+    public GameObject Panel;
+    /// <summary>
+    /// Holds at most one pending action; it is cleared on close and after confirming, so it never
+    /// runs twice.
+    /// </summary>
+    private Action confirmAction;
+
+    private void OnEnable() {
+        Services.Confirmation = this;
+    }
+
+    public void Close() {
+        Panel.SetActive(false);
+        confirmAction = null;
+    }
+
+    public void Confirm() {
+        Panel.SetActive(false);
+        confirmAction?.Invoke();
+        confirmAction = null;
+    }
+
+    public void Show(string question, string confirmText, Action onConfirmed) {
+        // Clearing before += keeps an earlier question's action from running together with this
+        // one.
+        confirmAction = null;
+        Panel.SetActive(true);
+        QuestionText.text = question;
+        ConfirmText.text = confirmText;
+        confirmAction += onConfirmed;
+    }
+}

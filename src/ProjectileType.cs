@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "Game/ProjectileType")]
+public class ProjectileType : ScriptableObject {
+    public GameObject VisualsPrefab;
+}
