@@ -1,5 +1,4 @@
 using UnityEngine;
-using TMPro;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using UnityEngine.Events;

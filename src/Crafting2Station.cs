@@ -48,6 +48,10 @@ public class Crafting2Station : MonoBehaviour, IInteractable {
         GetComponent<HitFeedback>().enabled = true;
     }
 
+    InteractionResult IInteractable.GetType() {
+        return InteractionResult.Done;
+    }
+
     /// <summary>
     /// Removes every recipe material times multiplier; it does not check here that enough is held.
     /// </summary>

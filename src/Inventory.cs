@@ -126,7 +126,7 @@ public class Inventory : MonoBehaviour
     public bool HasSpace(ItemType type)
     {
         // Checks room for one unit in any single slot, not the full count.
-        return itemSlots.Cast<ItemSlot>().Any(itemSlot => (itemSlot.Content == null) || itemSlot.HasSpaceFor(type, count: 1));
+        return itemSlots.Cast<ItemSlot>().Any(itemSlot => (itemSlot.Content == null) || itemSlot.HasSpaceFor(type, itemCount: 1));
     }
     public bool HasSpace(Item item)
     {

@@ -340,12 +340,12 @@ public class ItemSlot : MonoBehaviour, IDragHandler, IPointerClickHandler
         var type = content.Type;
 
         type.ConsumeAudio?.Play();
-        // The first effect's duration delays the particle, so ConsumeEffects must have at least
-        // one entry, which IsConsumable guarantees.
+        // The first effect's duration sets how long the particle plays, so ConsumeEffects must have
+        // at least one entry, which IsConsumable guarantees.
         var consumeDelay = type.ConsumeEffects[0].Duration;
         var player = FindObjectOfType<Player>();
         if (player != null)
-            type.ConsumeParticle?.Play(player.transform, delay: consumeDelay);
+            type.ConsumeParticle?.Play(player.transform, duration: consumeDelay);
 
         foreach(var consumeEffect in content.Type.ConsumeEffects)
         {

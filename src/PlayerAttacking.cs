@@ -76,7 +76,7 @@ public class PlayerAttacking : MonoBehaviour
             animator.SetTrigger("Attack");
         }
 
-        HighlightEvent.Raise();
+        HighlightEvent.Raise(null);
     }
 
     public void Fire()

@@ -244,14 +244,14 @@ public class PlayerEquipment : MonoBehaviour
     {
         var report = new EquipmentReport();
 
-        report.Weapon = weapon == null ? GearStatus.Empty : GearStatus.Primed;
-        report.Pickaxe = pickAxe == null ? GearStatus.Empty : GearStatus.Primed;
-        report.Axe = axe == null ? GearStatus.Empty : GearStatus.Primed;
+        report.Weapon = weapon == null ? GearStatus.Empty : GearStatus.Equipped;
+        report.Pickaxe = pickAxe == null ? GearStatus.Empty : GearStatus.Equipped;
+        report.Axe = axe == null ? GearStatus.Empty : GearStatus.Equipped;
         // Requires UpdateEquipment to have run with a presenter, because armors is null until
         // then.
-        report.Helmet = armors[0] == null ? GearStatus.Empty : GearStatus.Primed;
-        report.Body = armors[1] == null ? GearStatus.Empty : GearStatus.Primed;
-        report.Boots = armors[2] == null ? GearStatus.Empty : GearStatus.Primed;
+        report.Helmet = armors[0] == null ? GearStatus.Empty : GearStatus.Equipped;
+        report.Body = armors[1] == null ? GearStatus.Empty : GearStatus.Equipped;
+        report.Boots = armors[2] == null ? GearStatus.Empty : GearStatus.Equipped;
         report.AmmoCount = ammo?.Count ?? 0;
 
         report.RangedWeapon = HasRangedWeapon;

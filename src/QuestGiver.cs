@@ -281,6 +281,11 @@ public class QuestGiver : MonoBehaviour, IInteractable
     {
     }
 
+    InteractionResult IInteractable.GetType()
+    {
+        return InteractionResult.Done;
+    }
+
     private IEnumerator HandOutRewards(Quest quest)
     {
         if (QuestCompleted != null)
