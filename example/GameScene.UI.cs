@@ -1,6 +1,5 @@
 // The host's scene, UI part: the HUD canvas, its panels and prefabs, the intro, and the wiring of the boot object.
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -679,24 +678,6 @@ public partial class GameScene
         listener.Response = new UnityEventComponent();
         listener.Response.AddPersistentListener(target, method, argument);
         return listener.Response;
-    }
-
-    // Sets serialized fields, private ones too, as a scene file does.
-    private static void Set(object target, params (string field, object value)[] fields)
-    {
-        foreach (var (field, value) in fields)
-        {
-            FieldInfo info = null;
-            for (var type = target.GetType(); type != null && info == null; type = type.BaseType)
-            {
-                info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            }
-            if (info == null)
-            {
-                throw new System.MissingFieldException(target.GetType().Name, field);
-            }
-            info.SetValue(target, value);
-        }
     }
 }
 

@@ -310,13 +310,13 @@ public partial class GameScene
         var vending = DetailThing("VendingMachine", new Vector3(2f, 0f, -5f));
         SpriteThing(vending, "vending");
         VendingMachine = WorldKit.Add<VendingMachine>(vending);
-        WorldKit.Set(VendingMachine, "stock", new List<StoreItem>
+        Set(VendingMachine, ("stock", new List<StoreItem>
         {
             new StoreItem { item = new Item(Items["Apple"]), Currency = CurrencyType.Essence, MultiBuy = true },
             new StoreItem { item = new Item(Items["Arrow"]), Currency = CurrencyType.Essence, MultiBuy = true },
             new StoreItem { item = new Item(Items["Helmet"]), Currency = CurrencyType.Essence },
             new StoreItem { item = new Item(Items["Stew"]), Currency = CurrencyType.SpaceJuice, OverridePrice = 2, MultiBuy = true }
-        });
+        }));
 
         var spawner = DetailThing("Spawner", new Vector3(8f, 0f, 8f));
         Spawner = WorldKit.Add<EnemySpawner>(spawner);
@@ -442,11 +442,8 @@ public partial class GameScene
 
         movement.MaxNavDistance = 15f;
         movement.InteractStopDistance = 0.9f;
-        WorldKit.Set(movement, "animator", animator);
-        WorldKit.Set(movement, "spriteTransform", graphics.transform);
-        WorldKit.Set(movement, "vCam", VirtualCamera);
-        WorldKit.Set(movement, "TargetMarker", TargetMarker);
-        WorldKit.Set(movement, "agent", agent);
+        Set(movement, ("animator", animator), ("spriteTransform", graphics.transform), ("vCam", VirtualCamera),
+            ("TargetMarker", TargetMarker), ("agent", agent));
 
         attacking.cooldown = 1.2f;
         attacking.UnarmedProjectile = WorldShot(8f, 1);
@@ -456,9 +453,7 @@ public partial class GameScene
         attacking.Weapon = equipment.Weapon.transform;
         attacking.HighlightEvent = Event("HighlightEnemy");
 
-        WorldKit.Set(interacter, "animator", animator);
-        WorldKit.Set(interacter, "equipment", equipment);
-        WorldKit.Set(interacter, "player", Player);
+        Set(interacter, ("animator", animator), ("equipment", equipment), ("player", Player));
     }
 
     private void BuildMap()
@@ -565,7 +560,7 @@ public partial class GameScene
 
     private static void WorldTags(ItemType type, params ItemTag[] tags)
     {
-        WorldKit.Set(type, "tags", new List<ItemTag>(tags));
+        Set(type, ("tags", new List<ItemTag>(tags)));
     }
 
     private SpriteRenderer SpriteThing(GameObject go, string sprite)
@@ -707,21 +702,6 @@ public partial class GameScene
                 vertices = new[] { new Vector3(0f, height, 0f), new Vector3(1f, height, 0f), new Vector3(0.5f, height, 0.87f) },
                 triangles = new[] { 0, 1, 2 }
             };
-        }
-
-        // Sets a field, private [SerializeField] ones too.
-        public static void Set(object target, string field, object value)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var info = type.GetField(field, Fields);
-                if (info != null)
-                {
-                    info.SetValue(target, value);
-                    return;
-                }
-            }
-            throw new MissingFieldException(target.GetType().Name, field);
         }
 
         public static void Fill(object target, int depth)

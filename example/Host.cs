@@ -13,12 +13,13 @@ public static class Host
     }
 
     /// <summary>
-    /// Holds the pointer down for one frame at a screen point.
+    /// Holds the pointer down for two frames at a screen point, as a finger's tap spans frames.
     /// </summary>
     public static void TapScreen(Vector3 screenPoint)
     {
         Input.mousePosition = screenPoint;
         Input.SetMouseButton(0, true);
+        Engine.Step();
         Engine.Step();
         Input.SetMouseButton(0, false);
     }

@@ -53,6 +53,8 @@ public static class Program
                 break;
             case "show":
                 Host.Show().ForEach(Console.WriteLine);
+                // What shows no text: where the player stands, the fog and landscape colours, the loaded map chunks.
+                Console.WriteLine($"World: player {UnityEngine.Object.FindObjectOfType<Player>()?.transform.position}, marker {(Host.Find("TargetMarker") != null ? "shown" : "hidden")}, fog {RenderSettings.fogColor}, landscape {Services.TileFactory?.material.color}, chunks {UnityEngine.Object.FindObjectsOfType<ChunkLoader>().Length}");
                 break;
             case "quit":
                 Engine.Quit();

@@ -13,7 +13,7 @@ public class CombatStat
     /// <summary>
     /// Rounds up, so 5 added with 30 increased gives ceil(6.5) = 7.
     /// </summary>
-    public int EffectiveValue => Mathf.CeilToInt(AddedValue * (1 + (IncreasedValue / 100f)));
+    public int EffectiveValue => Mathf.CeilToInt(AddedValue * (100 + IncreasedValue) / 100f);
 
     /// <summary>
     /// Returns null when the types differ, so only stats of one type can be summed.

@@ -192,7 +192,7 @@ public class Crafting2Presenter : MonoBehaviour {
             Item item = craftedItem.CreateItem();
             // One craft gives CreateItem's count, so quantity multiplies the stack.
             item.Count *= quantity;
-            Services.Inventory.AddItem(item);
+            Services.Inventory.AddItem(item.Copy());
             itemPresenter.DisplayItem(item, null);
             Services.Profile.AddExp(craftedItem.CraftSkill, quantity * craftedItem.CraftExp);
             // Rebuilds the cards without animation so their material colours update, then

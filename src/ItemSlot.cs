@@ -216,9 +216,6 @@ public class ItemSlot : MonoBehaviour, IDragHandler, IPointerClickHandler
     {
         if (Content == null)
             return;
-        // The listener is detached while dragging; DropStack or ReplaceStack attaches it again
-        // when the item lands.
-        RemoveListener();
         ItemDragStarted.Raise(this);
     }
 

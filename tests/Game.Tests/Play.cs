@@ -1,4 +1,5 @@
 // Shared steps of the tests: a fresh scene, started and played as the player would.
+using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -24,6 +25,22 @@ public static class Play
     public static string Text(string name)
     {
         return Host.Show().FirstOrDefault(line => line.StartsWith(name + ": "))?.Substring(name.Length + 2);
+    }
+
+    /// <summary>
+    /// Runs frames until the condition holds, for at most the given seconds.
+    /// </summary>
+    public static bool Until(Func<bool> condition, float seconds)
+    {
+        for (float waited = 0f; waited < seconds; waited += 0.1f)
+        {
+            if (condition())
+            {
+                return true;
+            }
+            Host.Wait(0.1f);
+        }
+        return condition();
     }
 
     public static void NoErrors()

@@ -95,7 +95,8 @@ namespace UnityEngine.AI
             }
             Vector3 position = transform.position;
             float remaining = Vector3.Distance(position, target);
-            float step = Mathf.Min(speed * dt, remaining - stoppingDistance);
+            // As in Unity, whole steps until within the stopping distance, not a stop exactly on it.
+            float step = remaining > stoppingDistance ? Mathf.Min(speed * dt, remaining) : 0f;
             if (step <= 0f)
             {
                 currentVelocity = Vector3.zero;
