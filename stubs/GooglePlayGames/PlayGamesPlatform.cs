@@ -15,8 +15,6 @@ namespace GooglePlayGames
         // The signed-in player's id, empty while signed out.
         public string id => platform.IsAuthenticated() ? PlayGamesPlatform.LocalPlayerId : string.Empty;
 
-        public string userName => platform.IsAuthenticated() ? "Local Player" : string.Empty;
-
         public bool authenticated => platform.IsAuthenticated();
     }
 

@@ -35,8 +35,6 @@ namespace UnityEngine.Purchasing
         public string localizedPriceString { get; } = string.Empty;
         public string localizedTitle { get; } = string.Empty;
         public string localizedDescription { get; } = string.Empty;
-        public string isoCurrencyCode { get; } = string.Empty;
-        public decimal localizedPrice { get; } = 0m;
     }
 
     public class Product

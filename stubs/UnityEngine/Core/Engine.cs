@@ -102,7 +102,6 @@ namespace UnityEngine
                 }
             }
             RunDestroys();
-            Input.EndFrame();
             Time.now += deltaTime;
         }
 

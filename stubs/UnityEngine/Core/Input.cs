@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Input (UnityEngine.InputLegacyModule): pointer, touch count and keys as the host sets them.
+// Stand-in for Unity's UnityEngine.Input (UnityEngine.InputLegacyModule): pointer and touch count as the host sets them; no keyboard.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -6,7 +6,6 @@ namespace UnityEngine
     public static class Input
     {
         static readonly HashSet<int> buttons = new HashSet<int>();
-        static readonly HashSet<string> keysDown = new HashSet<string>();
 
         public static Vector3 mousePosition { get; set; }
 
@@ -31,24 +30,12 @@ namespace UnityEngine
 
         public static bool GetKeyDown(string name)
         {
-            return keysDown.Contains(name);
-        }
-
-        // The key reads as pressed until the end of the next frame.
-        public static void SetKeyDown(string name)
-        {
-            keysDown.Add(name);
-        }
-
-        internal static void EndFrame()
-        {
-            keysDown.Clear();
+            return false;
         }
 
         internal static void Reset()
         {
             buttons.Clear();
-            keysDown.Clear();
             mousePosition = Vector3.zero;
             touchCount = 0;
         }

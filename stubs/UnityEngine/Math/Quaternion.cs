@@ -43,46 +43,6 @@ namespace UnityEngine
             return new Quaternion(n.x * s, n.y * s, n.z * s, Mathf.Cos(half));
         }
 
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                float m02 = 2f * (x * z + w * y);
-                float m12 = 2f * (y * z - w * x);
-                float m22 = 1f - 2f * (x * x + y * y);
-                float m10 = 2f * (x * y + w * z);
-                float m11 = 1f - 2f * (x * x + z * z);
-                float m00 = 1f - 2f * (y * y + z * z);
-                float m20 = 2f * (x * z - w * y);
-                float ex;
-                float ey;
-                float ez;
-                if (Math.Abs(m12) < 0.99999f)
-                {
-                    ex = (float)Math.Asin(-m12);
-                    ey = Mathf.Atan2(m02, m22);
-                    ez = Mathf.Atan2(m10, m11);
-                }
-                else
-                {
-                    ex = m12 < 0f ? Mathf.PI / 2f : -Mathf.PI / 2f;
-                    ey = Mathf.Atan2(-m20, m00);
-                    ez = 0f;
-                }
-                return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
-            }
-            set
-            {
-                this = Euler(value);
-            }
-        }
-
-        private static float Wrap(float degrees)
-        {
-            degrees %= 360f;
-            return degrees < 0f ? degrees + 360f : degrees + 0f;
-        }
-
         // Rotation whose forward is `forward` and whose up is as close to `upwards` as possible.
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {

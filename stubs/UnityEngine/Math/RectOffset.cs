@@ -23,7 +23,6 @@ namespace UnityEngine
             this.bottom = bottom;
         }
 
-        public int horizontal => left + right;
         public int vertical => top + bottom;
     }
 }

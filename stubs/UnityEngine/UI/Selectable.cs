@@ -99,11 +99,6 @@ namespace UnityEngine.UI
             set { m_OnValueChanged = value; }
         }
 
-        public virtual void SetValueWithoutNotify(float input)
-        {
-            Set(input, false);
-        }
-
         void Set(float input, bool sendCallback)
         {
             float clamped = Mathf.Clamp(input, m_MinValue, m_MaxValue);

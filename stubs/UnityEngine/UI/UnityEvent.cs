@@ -67,21 +67,6 @@ namespace UnityEngine.Events
             }
         }
 
-        public int GetPersistentEventCount()
-        {
-            return Persistent.Count;
-        }
-
-        public Object GetPersistentTarget(int index)
-        {
-            return Persistent[index].target;
-        }
-
-        public string GetPersistentMethodName(int index)
-        {
-            return Persistent[index].methodName;
-        }
-
         // Host wiring, as a scene does: calls target.methodName with the event's own arguments when
         // such a method exists, else with none.
         public void AddPersistentListener(Object target, string methodName)

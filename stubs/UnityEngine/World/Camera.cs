@@ -58,11 +58,6 @@ namespace UnityEngine
             return new Ray(transform.position, transform.rotation * local);
         }
 
-        public Ray ScreenPointToRay(Vector3 pos)
-        {
-            return ViewportPointToRay(ScreenToViewportPoint(pos));
-        }
-
         public Vector3 WorldToViewportPoint(Vector3 position)
         {
             Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);

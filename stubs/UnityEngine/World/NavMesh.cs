@@ -23,12 +23,6 @@ namespace UnityEngine.AI
         public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
 
         public Vector3[] corners => (Vector3[])points.Clone();
-
-        public void ClearCorners()
-        {
-            points = new Vector3[0];
-            status = NavMeshPathStatus.PathInvalid;
-        }
     }
 
     public static class NavMesh

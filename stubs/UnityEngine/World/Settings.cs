@@ -5,8 +5,6 @@ namespace UnityEngine
     {
         public static bool fog { get; set; }
         public static Color fogColor { get; set; } = Color.white;
-        public static float fogDensity { get; set; } = 0.01f;
-        public static Color ambientLight { get; set; } = Color.white;
     }
 
     public static class QualitySettings
