@@ -12,8 +12,6 @@ namespace UnityEngine
         [SerializeField]
         private float m_Duration = 5f;
         [SerializeField]
-        private bool m_Loop;
-        [SerializeField]
         private bool m_PlayOnAwake = true;
         [SerializeField]
         private ParticleSystemStopAction m_StopAction;
@@ -35,12 +33,6 @@ namespace UnityEngine
             {
                 get { return system.m_Duration; }
                 set { system.m_Duration = value; }
-            }
-
-            public bool loop
-            {
-                get { return system.m_Loop; }
-                set { system.m_Loop = value; }
             }
 
             public bool playOnAwake
@@ -104,7 +96,7 @@ namespace UnityEngine
         // the system stops once that time is past its duration.
         internal override void EngineFrame()
         {
-            if (!playing || m_Loop || Physics.FrameCount <= playFrame)
+            if (!playing || Physics.FrameCount <= playFrame)
             {
                 return;
             }
