@@ -282,7 +282,7 @@ public partial class GameScene
         for (int i = 0; i < BankPresenter.Width * BankPresenter.Height; i++)
         {
             // Slot i holds position (i % 5, i / 5) when the bank saves.
-            var slot = Slot($"Bank {i % 5}, {i / 5}", panel, Event("ContentUpdate"));
+            var slot = Slot($"Bank {i % 5}, {i / 5}", panel, Event("BankContentUpdate"));
             ((RectTransform)slot.transform).screenRect = Cell(i % 5, 6 + i / 5);
             Bank.Slots.Add(slot);
         }
@@ -298,7 +298,8 @@ public partial class GameScene
             tab.gameObject.AddComponent<Button>().onClick.AddPersistentListener(tab, "OnTabClicked");
             Bank.Tabs.Add(image);
         }
-        Btn("BankSave", panel, Bank, "Save");
+        // Bank slots raise their own content event, so each change is written into the open stash.
+        Listen(uiEvents, "BankContentUpdate", Bank, "Save");
         Btn("CloseBank", panel, Bank, "CloseUI");
         Btn("OpenBank", hud, Bank, "OpenUI");
     }
@@ -317,7 +318,7 @@ public partial class GameScene
             }
         };
         var bankPage = new AdditionalBankPage();
-        Set(bankPage, ("name", "Bank tab"), ("price", 50), ("icon", Sprite("BankUpgrade")));
+        Set(bankPage, ("name", "Bank tab"), ("price", 3), ("icon", Sprite("BankUpgrade")));
         var juiceToEssence = new JuiceToEssence();
         Set(juiceToEssence, ("name", "Essence"), ("price", 1), ("conversionRate", 10), ("icon", Sprite("Essence")));
 

@@ -74,7 +74,7 @@ public partial class GameScene
         {
             WorldTags(t, ItemTag.Weapon);
             t.MaxDurability = 50;
-            t.Stats = new List<CombatStat> { WorldStat(StatType.Damage, 2), WorldStat(StatType.AttackRange, 15) };
+            t.Stats = new List<CombatStat> { WorldStat(StatType.Damage, 2), WorldStat(StatType.AttackRange, 20) };
             t.Projectile = WorldShot(8f, 1);
             t.CombatSkill = melee;
         });
@@ -123,6 +123,16 @@ public partial class GameScene
             WorldTags(t, ItemTag.Utility);
             t.Stats = new List<CombatStat> { WorldStat(StatType.Life, 2) };
         });
+        var compass = WorldItem("Compass", "Points the way.", 5, 1, t =>
+        {
+            WorldTags(t, ItemTag.Utility);
+            t.Stats = new List<CombatStat> { WorldStat(StatType.MovementSpeed, 10) };
+        });
+        var charm = WorldItem("Charm", "A lucky charm.", 5, 1, t =>
+        {
+            WorldTags(t, ItemTag.Utility);
+            t.Stats = new List<CombatStat> { WorldStat(StatType.Armor, 1) };
+        });
         var apple = WorldItem("Apple", "A fresh apple.", 2, 10,
             t => t.ConsumeEffects = new List<ConsumeEffect> { new ConsumeEffect { Action = ConsumeAction.InstantHeal, Value = 5 } });
         var stew = WorldItem("Stew", "A hearty stew.", 4, 10, t => t.ConsumeEffects = new List<ConsumeEffect>
@@ -145,11 +155,20 @@ public partial class GameScene
             t.CraftLevel = 1;
             t.CraftExp = 5;
         });
+        var crate = WorldItem("Crate", "A sturdy box.", 4, 10, t =>
+        {
+            t.Crafting2Recipy = new List<ItemType.MaterialCost> { new ItemType.MaterialCost { Amount = 3, ItemType = wood } };
+            t.CraftedCount = 1;
+            t.Crafting2NoMinigame = true;
+            t.CraftSkill = smithing;
+            t.CraftLevel = 3;
+            t.CraftExp = 15;
+        });
         var stoneSword = WorldItem("StoneSword", "A heavy stone blade.", 0, 1, t =>
         {
             WorldTags(t, ItemTag.Weapon);
             t.MaxDurability = 60;
-            t.Stats = new List<CombatStat> { WorldStat(StatType.Damage, 3), WorldStat(StatType.AttackRange, 15) };
+            t.Stats = new List<CombatStat> { WorldStat(StatType.Damage, 3), WorldStat(StatType.AttackRange, 20) };
             t.Projectile = WorldShot(8f, 1);
             t.CombatSkill = melee;
             t.Crafting2Recipy = new List<ItemType.MaterialCost>
@@ -165,9 +184,10 @@ public partial class GameScene
             t.CraftSkill = smithing;
             t.CraftLevel = 1;
             t.CraftExp = 20;
+            t.AnalyticsOnCraftId = "CRAFT_STONESWORD";
         });
 
-        Workbench = WorldAsset<Crafting2RecipyCollection>("Workbench", c => c.Items = new List<ItemType> { plank });
+        Workbench = WorldAsset<Crafting2RecipyCollection>("Workbench", c => c.Items = new List<ItemType> { plank, crate });
         Forge = WorldAsset<Crafting2RecipyCollection>("Forge", c => c.Items = new List<ItemType> { stoneSword });
 
         Quests = new List<Quest>
@@ -223,8 +243,8 @@ public partial class GameScene
             p.SavedJuice = 10;
             p.SavedRerolls = 1;
             p.Skills = new List<PlayerSkill> { new PlayerSkill(combat), new PlayerSkill(melee), new PlayerSkill(crafting), new PlayerSkill(smithing) };
-            var start = new[] { bow, arrow, pickaxe, helmet, armor, boots, lantern, apple, stew, essence, juice, wood, stone };
-            var counts = new[] { 1, 10, 1, 1, 1, 1, 1, 3, 2, 1, 1, 4, 4 };
+            var start = new[] { bow, arrow, pickaxe, helmet, armor, boots, lantern, apple, stew, essence, juice, wood, stone, compass, charm };
+            var counts = new[] { 1, 10, 1, 1, 1, 1, 1, 3, 2, 1, 1, 4, 4, 1, 1 };
             p.Inventory = new List<InventoryContent>();
             for (int i = 0; i < start.Length; i++)
             {
@@ -318,12 +338,13 @@ public partial class GameScene
             new StoreItem { item = new Item(Items["Stew"]), Currency = CurrencyType.SpaceJuice, OverridePrice = 2, MultiBuy = true }
         }));
 
-        var spawner = DetailThing("Spawner", new Vector3(8f, 0f, 8f));
+        // Away from the stations, and 4 units from the effect region: its slime fights a player standing in it.
+        var spawner = DetailThing("Spawner", new Vector3(-8f, 0f, -12f));
         Spawner = WorldKit.Add<EnemySpawner>(spawner);
         Spawner.EnemyPrefab = EnemyPrefab;
         Spawner.enemyData = SlimeData;
 
-        // Away from the spawner, the stations and the resources: only the player walks into it.
+        // Away from the stations and the resources.
         var region = WorldKit.Child("EffectRegion", World, new Vector3(-8f, 0f, -8f));
         WorldKit.Sphere(region, 2f, true);
         Region = WorldKit.Add<EffectRegion>(region);

@@ -156,6 +156,7 @@ public class Enemy : MonoBehaviour
 		{
 			enemy.navAgent.enabled = true;
 			enemy.navAgent.speed = 3f;
+			enemy.navAgent.stoppingDistance = 0f;
 			enemy.navAgent.SetDestination(enemy.mySpawn.transform.position);
 		}
 

@@ -50,7 +50,7 @@ public class InventoryTests
 
         Assert.Same(Slot("1, 2"), first);
         Assert.Equal(20, Slot("1, 2").Content.Count);
-        Assert.Equal(2, Slot("3, 2").Content.Count);
+        Assert.Equal(2, Slot("0, 3").Content.Count);
         Assert.Equal(22, scene.Inventory.GetCount(scene.Items["Wood"]));
     }
 
@@ -174,7 +174,7 @@ public class InventoryTests
     public void GearRecomputesStatsRangeAndSprites()
     {
         var scene = Play.Start();
-        Assert.Equal((12, 1, 1.5f), (scene.Player.GetValue(StatType.Life), scene.Player.GetValue(StatType.Armor), scene.Player.Targeting.Range));
+        Assert.Equal((12, 1, 2f), (scene.Player.GetValue(StatType.Life), scene.Player.GetValue(StatType.Armor), scene.Player.Targeting.Range));
 
         scene.Equipment.Equip(Slot("4, 0"));
         scene.Equipment.Equip(Slot("0, 1"));
@@ -235,7 +235,7 @@ public class InventoryTests
     }
 
     [Fact]
-    public void BankStoresItemsInItsGridAndSaveKeepsThem()
+    public void BankKeepsWhatIsDroppedInItsGridAndWhatIsTakenOut()
     {
         Play.Start();
 
@@ -243,13 +243,17 @@ public class InventoryTests
         Assert.NotNull(Host.Find("BankTab1"));
         Assert.Null(Host.Find("BankTab2"));
         Host.Drag("2, 1", "Bank 3, 1");
-        Host.Click("BankSave");
         Host.Click("CloseBank");
         Host.Click("OpenBank");
 
         Assert.Equal("Apple", TypeIn("Bank 3, 1"));
         Assert.Equal(3, Services.Profile.GetStash(0).GetContents()[3, 1].Count);
         Assert.Null(Slot("2, 1").Content);
+        Host.Drag("Bank 3, 1", "2, 1");
+        Host.Click("CloseBank");
+        Host.Click("OpenBank");
+        Assert.Null(Slot("Bank 3, 1").Content);
+        Assert.Equal("Apple", TypeIn("2, 1"));
         Play.NoErrors();
     }
 
@@ -261,12 +265,10 @@ public class InventoryTests
         Host.Click("OpenBank");
         Host.Drag("2, 1", "Bank 4, 0");
         Host.Drag("1, 2", "Bank 0, 4");
-        Host.Click("BankSave");
 
         Host.Click("BankTab2");
         Assert.Null(Slot("Bank 4, 0").Content);
         Host.Drag("2, 2", "Bank 1, 3");
-        Host.Click("BankSave");
         Host.Click("BankTab1");
 
         Assert.Equal(("Apple", "Wood", null), (TypeIn("Bank 4, 0"), TypeIn("Bank 0, 4"), TypeIn("Bank 1, 3")));

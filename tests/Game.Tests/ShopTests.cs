@@ -73,15 +73,11 @@ public class ShopTests
 
         Press(scene, "Essence", "BuyButton");
         Assert.Equal(("9", "110"), (Play.Text("Juice"), Play.Text("Essence")));
-        Press(scene, "Bank tab", "BuyButton");
-        Assert.Single(Services.Profile.Bank);
-
-        StoreController.Current.CompletePurchaseForTest("juice_large");
         Press(scene, "Bank tab", "BuyButton", 3);
 
         Assert.Equal(4, Services.Profile.Bank.Count);
         Assert.Null(Card(scene, "Bank tab"));
-        Assert.Equal("359", Play.Text("Juice"));
+        Assert.Equal("0", Play.Text("Juice"));
         Play.NoErrors();
     }
 

@@ -88,7 +88,7 @@ public class SkillTests
         Host.Click("StatsTab");
         Engine.Step();
 
-        Assert.Equal(new[] { "Life 12", "Damage 4", "AttackRange 15", "CuttingStrength 25", "Armor 1" }, Cards(scene));
+        Assert.Equal(new[] { "Life 12", "Damage 4", "AttackRange 20", "CuttingStrength 25", "Armor 1" }, Cards(scene));
 
         scene.Equipment.Equip(scene.Inventory.transform.Find("0, 1").GetComponent<ItemSlot>());
         Engine.Step();

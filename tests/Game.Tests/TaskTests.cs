@@ -107,7 +107,7 @@ public class TaskTests
     {
         var scene = Play.Start();
         LiveSlime().Hurt(100);
-        scene.Player.Movement.Warp(new Vector3(6f, 0f, 6f));
+        scene.Player.Movement.Warp(new Vector3(-6f, 0f, -10f));
 
         Expire(scene.Spawner, 0);
         Host.Wait(0.1f);

@@ -65,6 +65,8 @@ public class WorldTests
         var slime = Slime();
         var melee = Services.Profile.GetSkill(scene.Skills["Melee"]);
         var exp = melee.ProgressText();
+        Host.TapGround(-6f, -8f);
+        Host.Wait(5f);
 
         Assert.True(Host.Tap("Slime"));
         Assert.True(Play.Until(() => slime.StatusBar.quick.fillAmount < 1f, 20f));
@@ -81,9 +83,26 @@ public class WorldTests
     {
         var scene = Play.Start();
 
-        Host.TapGround(6f, 5f);
+        Host.TapGround(-7f, -10f);
 
         Assert.True(Play.Until(() => int.Parse(Play.Text("Health")) < 12, 20f));
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void ASlimeLedPast10UnitsGoesHomeAndWandersAgain()
+    {
+        var scene = Play.Start();
+        var home = scene.Spawner.transform.position;
+        var slime = Slime();
+        Host.TapGround(-7f, -10f);
+        Assert.True(Play.Until(() => slime.IsAngry, 10f));
+
+        Host.TapGround(0f, 0f);
+        Assert.True(Play.Until(() => !slime.IsAngry, 15f));
+        Assert.True(Play.Until(() => !slime.StatusBar.gameObject.activeSelf, 10f));
+        Assert.InRange(Flat(slime.transform.position, home), 0f, 1f);
+        Assert.True(Play.Until(() => Flat(slime.transform.position, home) > 0.5f, 10f));
         Play.NoErrors();
     }
 
