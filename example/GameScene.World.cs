@@ -243,8 +243,8 @@ public partial class GameScene
             p.SavedJuice = 10;
             p.SavedRerolls = 1;
             p.Skills = new List<PlayerSkill> { new PlayerSkill(combat), new PlayerSkill(melee), new PlayerSkill(crafting), new PlayerSkill(smithing) };
-            var start = new[] { bow, arrow, pickaxe, helmet, armor, boots, lantern, apple, stew, essence, juice, wood, stone, compass, charm };
-            var counts = new[] { 1, 10, 1, 1, 1, 1, 1, 3, 2, 1, 1, 4, 4, 1, 1 };
+            var start = new[] { bow, arrow, pickaxe, helmet, armor, boots, lantern, apple, stew, essence, juice, wood, stone, compass, charm, lantern };
+            var counts = new[] { 1, 10, 1, 1, 1, 1, 1, 3, 2, 1, 1, 4, 4, 1, 1, 1 };
             p.Inventory = new List<InventoryContent>();
             for (int i = 0; i < start.Length; i++)
             {

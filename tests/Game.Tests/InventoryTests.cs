@@ -50,7 +50,7 @@ public class InventoryTests
 
         Assert.Same(Slot("1, 2"), first);
         Assert.Equal(20, Slot("1, 2").Content.Count);
-        Assert.Equal(2, Slot("0, 3").Content.Count);
+        Assert.Equal(2, Slot("1, 3").Content.Count);
         Assert.Equal(22, scene.Inventory.GetCount(scene.Items["Wood"]));
     }
 
