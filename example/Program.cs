@@ -6,10 +6,12 @@ using UnityEngine;
 
 public static class Program
 {
+    private static bool mobile;
+
     public static void Main(string[] args)
     {
-        var scene = GameScene.Build(Array.IndexOf(args, "mobile") >= 0);
-        scene.Start();
+        mobile = Array.IndexOf(args, "mobile") >= 0;
+        GameScene.Build(mobile).Start();
         string line;
         while ((line = Console.ReadLine()) != null)
         {
@@ -51,16 +53,26 @@ public static class Program
             case "resume":
                 Engine.Pause(false);
                 break;
+            case "show" when words.Count == 2:
+                var shown = Host.Show(words[1]);
+                ok = shown != null;
+                shown?.ForEach(Console.WriteLine);
+                break;
             case "show":
                 Host.Show().ForEach(Console.WriteLine);
                 // What shows no text: where the player stands, the fog and landscape colours, the loaded map chunks.
                 Console.WriteLine($"World: player {UnityEngine.Object.FindObjectOfType<Player>()?.transform.position}, marker {(Host.Find("TargetMarker") != null ? "shown" : "hidden")}, fog {RenderSettings.fogColor}, landscape {Services.TileFactory?.material.color}, chunks {UnityEngine.Object.FindObjectsOfType<ChunkLoader>().Length}");
                 break;
+            case "restart":
+                // As a phone reopens the app: the settings and the account's cloud saves stay.
+                Engine.Quit();
+                GameScene.Build(mobile, sameDevice: true).Start();
+                break;
             case "quit":
                 Engine.Quit();
                 return false;
             default:
-                Console.WriteLine("commands: wait S, tap NAME, tap X Z, click NAME, drag FROM TO, pause, resume, show, quit");
+                Console.WriteLine("commands: wait S, tap NAME, tap X Z, click NAME, drag FROM TO, pause, resume, show, show NAME, restart, quit");
                 return true;
         }
         if (!ok)
