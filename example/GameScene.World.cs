@@ -52,6 +52,24 @@ public partial class GameScene
     public Text FloatyLinePrefab;
     public FloatyItemsLine FloatyItemsPrefab;
 
+    // The project's own layers. Its collision matrix lets each trigger meet only what it is for: pickups
+    // the collector, an effect region the player's body, the wake-up trigger enemies.
+    const int PlayerLayer = 8, CollectorLayer = 9, PickupLayer = 10, WakeupLayer = 11, EnemyLayer = 12, RegionLayer = 13;
+
+    private static void BuildLayerMatrix()
+    {
+        foreach (var (layer, partner) in new[] { (PickupLayer, CollectorLayer), (CollectorLayer, PickupLayer), (RegionLayer, PlayerLayer), (WakeupLayer, EnemyLayer) })
+        {
+            for (int other = 0; other < 32; other++)
+            {
+                if (other != partner)
+                {
+                    Physics.IgnoreLayerCollision(layer, other);
+                }
+            }
+        }
+    }
+
     private void BuildAssets()
     {
         Sound = WorldAsset<AudioClipGroup>("Blip", g => g.Clips = new[] { AudioClip.Create("blip", 4410, 1, 44100, false) });
@@ -194,8 +212,9 @@ public partial class GameScene
             })
         };
 
+        // The slime's attack clip: 0.6 s, the shot leaves halfway.
         var slimeController = new RuntimeAnimatorController { name = "Slime" };
-        slimeController.AddEvent("Attack", "FireProjectile");
+        slimeController.AddEvent("Attack", "FireProjectile", 0.6f, 0.3f);
         SlimeData = WorldAsset<EnemyData>("Slime", e =>
         {
             e.Level = 1;
@@ -247,6 +266,7 @@ public partial class GameScene
         typeof(EnemySpawner).GetField("pool", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         RenderSettings.fog = true;
         RenderSettings.fogColor = new Color(0.7f, 0.8f, 0.9f);
+        BuildLayerMatrix();
 
         // Services, first in the hierarchy so they wake before the things that use them.
         DataLookup = WorldKit.Add<DataTypeLookup>(WorldKit.Child("DataTypeLookup", World));
@@ -325,6 +345,7 @@ public partial class GameScene
 
         // Away from the spawner, the stations and the resources: only the player walks into it.
         var region = WorldKit.Child("EffectRegion", World, new Vector3(-8f, 0f, -8f));
+        region.layer = RegionLayer;
         WorldKit.Sphere(region, 2f, true);
         Region = WorldKit.Add<EffectRegion>(region);
         Region.fogColor = new Color(0.5f, 0.2f, 0.6f);
@@ -336,6 +357,7 @@ public partial class GameScene
     private void BuildTemplates()
     {
         var pickup = Engine.MakePrefab(new GameObject("ItemPickup"));
+        pickup.layer = PickupLayer;
         var area = WorldKit.Sphere(pickup, 0.1f, true);
         area.enabled = false;
         PickupPrefab = WorldKit.Add<ItemPickup>(pickup);
@@ -356,6 +378,7 @@ public partial class GameScene
         FloatyItemsPrefab.ItemPrefab = floatyItem;
 
         var enemy = Engine.MakePrefab(new GameObject("Enemy"));
+        enemy.layer = EnemyLayer;
         WorldKit.Add<Animator>(enemy);
         WorldKit.Add<NavMeshAgent>(enemy);
         var body = WorldKit.Sphere(enemy, 0.5f, false);
@@ -372,6 +395,7 @@ public partial class GameScene
     private void BuildPlayer()
     {
         var player = WorldKit.Child("Player", World);
+        player.layer = PlayerLayer;
         Player = WorldKit.Add<Player>(player);
         var targeting = WorldKit.Add<PlayerTargeting>(player);
         var movement = WorldKit.Add<PlayerMovement>(player);
@@ -384,11 +408,11 @@ public partial class GameScene
         // Graphics: the animator and its event receiver, and the sprites the equipment drives.
         var graphics = WorldKit.Child("Graphics", player.transform);
         var animator = WorldKit.Add<Animator>(graphics);
+        // The swing, shot and heavy swing clips, each with its hit event about halfway.
         animator.runtimeAnimatorController = new RuntimeAnimatorController { name = "Player" };
-        foreach (var trigger in new[] { "Attack", "Fire", "HeavyAttack" })
-        {
-            animator.runtimeAnimatorController.AddEvent(trigger, "HitFeedback");
-        }
+        animator.runtimeAnimatorController.AddEvent("Attack", "HitFeedback", 0.5f, 0.25f);
+        animator.runtimeAnimatorController.AddEvent("Fire", "HitFeedback", 0.6f, 0.35f);
+        animator.runtimeAnimatorController.AddEvent("HeavyAttack", "HitFeedback", 0.8f, 0.45f);
         var events = WorldKit.Add<PlayerAnimationEvents>(graphics);
         events.Targeting = targeting;
         events.Equipment = equipment;
@@ -406,11 +430,12 @@ public partial class GameScene
         equipment.PickAxe.gameObject.SetActive(false);
         equipment.Axe.gameObject.SetActive(false);
 
-        // Wakeup before the collector: a pickup's trigger then meets the collector last and keeps it.
         var wakeup = WorldKit.Child("WakeupSource", player.transform);
+        wakeup.layer = WakeupLayer;
         WorldKit.Add<EnemyWakeupSource>(wakeup);
         WorldKit.Sphere(wakeup, 4f, true);
         var collector = WorldKit.Child("Collector", player.transform);
+        collector.layer = CollectorLayer;
         WorldKit.Sphere(collector, 3f, true);
 
         TargetMarker = SpriteThing(WorldKit.Child("TargetMarker", World), "marker").gameObject;

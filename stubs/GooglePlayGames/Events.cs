@@ -1,4 +1,4 @@
-// Stand-in for Google Play Games' events client (GooglePlayGames.BasicApi.Events): counts increments in memory per event id and fetches them.
+// Stand-in for Google Play Games' events client (GooglePlayGames.BasicApi.Events): counts increments in memory per event id and fetches them, answering on a later frame.
 using System;
 using System.Collections.Generic;
 
@@ -56,16 +56,17 @@ namespace GooglePlayGames.BasicApi.Events
             counts[eventId] = count + stepsToIncrement;
         }
 
-        // Answers at once; an id never incremented has count 0.
+        // Answers on the next frame, as the service answers later, with the count at the call; an id never
+        // incremented has count 0.
         public void FetchEvent(DataSource source, string eventId, Action<ResponseStatus, IEvent> callback)
         {
             if (eventId == null)
             {
-                callback(ResponseStatus.InternalError, null);
+                UnityEngine.Engine.Later(() => callback(ResponseStatus.InternalError, null));
                 return;
             }
             counts.TryGetValue(eventId, out ulong count);
-            callback(ResponseStatus.Success, new InMemoryEvent { Id = eventId, CurrentCount = count });
+            UnityEngine.Engine.Later(() => callback(ResponseStatus.Success, new InMemoryEvent { Id = eventId, CurrentCount = count }));
         }
     }
 }

@@ -16,6 +16,7 @@ public class StartTests
     {
         ulong count = 0;
         PlayGamesPlatform.Instance.Events.FetchEvent(DataSource.ReadCacheOrNetwork, id, (status, e) => count = e.CurrentCount);
+        Host.Wait(0.02f);
         return count;
     }
 
@@ -132,6 +133,7 @@ public class StartTests
             Host.Click("2, 1");
             Host.Click("ConsumeButton");
         }
+        Host.Wait(0.02f);
 
         Assert.Equal("YOUR_CONSUMED_FOODS_EVENT_ID count: 2", Play.Text("DebugText"));
         Play.NoErrors();

@@ -26,6 +26,7 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<PendingInvoke> invokes = new List<PendingInvoke>();
         static readonly List<PendingDestroy> destroys = new List<PendingDestroy>();
+        static List<Action> later = new List<Action>();
         static GameObject prefabHolder;
         static bool anyDestroyed;
         static int frame;
@@ -64,12 +65,14 @@ namespace UnityEngine
             return asset;
         }
 
-        // One frame: Starts, Update, coroutines, Invokes, component frames, triggers, LateUpdate, destroys; then time advances.
+        // One frame: Starts, answers queued by Later, Update, coroutines, Invokes, component frames, triggers, LateUpdate,
+        // destroys; then time advances.
         public static void Step(float deltaTime = 0.02f)
         {
             frame++;
             Time.deltaTime = deltaTime;
             RunStarts();
+            RunLater();
             foreach (var c in Snapshot())
             {
                 if (c is MonoBehaviour mb && mb.started && mb.engineActive)
@@ -152,6 +155,7 @@ namespace UnityEngine
             coroutines.Clear();
             invokes.Clear();
             destroys.Clear();
+            later.Clear();
             frame = 0;
             Time.Reset();
             Input.Reset();
@@ -449,6 +453,29 @@ namespace UnityEngine
                 }
             }
             coroutines.RemoveAll(co => co.done);
+        }
+
+        // Runs the action on the next frame, before Update: how an outside service's stand-in answers later.
+        internal static void Later(Action action)
+        {
+            later.Add(action);
+        }
+
+        static void RunLater()
+        {
+            var due = later;
+            later = new List<Action>();
+            foreach (var action in due)
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
         }
 
         internal static void AddInvoke(MonoBehaviour target, string method, float delay)

@@ -1,22 +1,30 @@
-// Stand-in for Unity's UnityEngine.Animator and RuntimeAnimatorController (AnimationModule): keeps parameters; sends the clip event mapped to a trigger the frame after it is set.
+// Stand-in for Unity's UnityEngine.Animator and RuntimeAnimatorController (AnimationModule): keeps parameters; a trigger plays its clip, whose event comes at its time, scaled by speed.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    // The controller's clips are not played; what the scripts see of them is the animation event a
-    // trigger leads to. The host fills the map, e.g. AddEvent("Attack", "HitFeedback").
+    // The controller's clips are not drawn; what the scripts see of them is the clip a trigger starts:
+    // its length and the animation event at a time in it. The host fills the map, e.g.
+    // AddEvent("Attack", "HitFeedback", 0.5f, 0.25f).
     public class RuntimeAnimatorController : Object
     {
-        private readonly Dictionary<string, string> events = new Dictionary<string, string>();
-
-        public void AddEvent(string trigger, string message)
+        internal struct Clip
         {
-            events[trigger] = message;
+            public string message;
+            public float length;
+            public float eventTime;
         }
 
-        internal bool TryGetEvent(string trigger, out string message)
+        private readonly Dictionary<string, Clip> clips = new Dictionary<string, Clip>();
+
+        public void AddEvent(string trigger, string message, float length, float eventTime)
         {
-            return events.TryGetValue(trigger, out message);
+            clips[trigger] = new Clip { message = message, length = length, eventTime = eventTime };
+        }
+
+        internal bool TryGetClip(string trigger, out Clip clip)
+        {
+            return clips.TryGetValue(trigger, out clip);
         }
     }
 
@@ -27,8 +35,11 @@ namespace UnityEngine
 
         private readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        // Set triggers and the frame (Physics.FrameCount) they were set in.
-        private readonly Dictionary<string, int> triggers = new Dictionary<string, int>();
+        private readonly List<string> triggers = new List<string>();
+        // The clip playing, if any, and how far into it (clip seconds) the animator is.
+        private RuntimeAnimatorController.Clip? playing;
+        private float clipTime;
+        private bool eventSent;
 
         public void SetBool(string name, bool value) => bools[name] = value;
         public bool GetBool(string name) => bools.TryGetValue(name, out bool value) && value;
@@ -36,9 +47,9 @@ namespace UnityEngine
 
         public void SetTrigger(string name)
         {
-            if (!triggers.ContainsKey(name))
+            if (!triggers.Contains(name))
             {
-                triggers[name] = Physics.FrameCount;
+                triggers.Add(name);
             }
         }
 
@@ -47,27 +58,41 @@ namespace UnityEngine
             triggers.Remove(name);
         }
 
-        // A trigger the controller maps to an event is used up and its message sent to this object
-        // on the first frame after the one it was set in.
+        // Disabled, the animator's state machine starts over: no clip, no set trigger.
+        protected internal override void OnEngineDisable()
+        {
+            playing = null;
+            triggers.Clear();
+        }
+
+        // Plays the clip on, at speed; its event is sent to this object once its time is passed. When no
+        // clip plays, the first set trigger the controller has a clip for is used up and its clip starts.
         internal override void EngineFrame()
         {
-            if (triggers.Count == 0 || runtimeAnimatorController == null)
+            if (playing is RuntimeAnimatorController.Clip clip)
             {
-                return;
-            }
-            var due = new List<string>();
-            foreach (var pair in triggers)
-            {
-                if (pair.Value < Physics.FrameCount && runtimeAnimatorController.TryGetEvent(pair.Key, out _))
+                clipTime += Time.deltaTime * speed;
+                if (!eventSent && clipTime >= clip.eventTime)
                 {
-                    due.Add(pair.Key);
+                    eventSent = true;
+                    gameObject.SendMessage(clip.message, null, SendMessageOptions.DontRequireReceiver);
+                }
+                if (clipTime >= clip.length)
+                {
+                    playing = null;
                 }
             }
-            foreach (string trigger in due)
+            if (playing == null && runtimeAnimatorController != null)
             {
-                triggers.Remove(trigger);
-                runtimeAnimatorController.TryGetEvent(trigger, out string message);
-                gameObject.SendMessage(message, null, SendMessageOptions.DontRequireReceiver);
+                string trigger = triggers.Find(t => runtimeAnimatorController.TryGetClip(t, out _));
+                if (trigger != null)
+                {
+                    triggers.Remove(trigger);
+                    runtimeAnimatorController.TryGetClip(trigger, out RuntimeAnimatorController.Clip next);
+                    playing = next;
+                    clipTime = 0f;
+                    eventSent = false;
+                }
             }
         }
     }

@@ -80,9 +80,11 @@ namespace UnityEngine.AI
             return true;
         }
 
+        // As in Unity, an agent disabled comes back fresh: no path, not stopped.
         protected internal override void OnEngineDisable()
         {
             ResetPath();
+            stopped = false;
         }
 
         internal override void EngineFrame()

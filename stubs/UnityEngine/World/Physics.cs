@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Physics and RaycastHit (PhysicsModule): colliders are spheres; rays hit the nearest solid one, triggers send enter/exit.
+// Stand-in for Unity's UnityEngine.Physics and RaycastHit (PhysicsModule): colliders are spheres; rays hit the nearest solid one, triggers send enter/exit between layers the collision matrix lets meet.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -19,8 +19,10 @@ namespace UnityEngine
 
         private static readonly List<Collider> colliders = new List<Collider>();
         private static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+        // The layer collision matrix (project settings): bit b of ignored[a] set means layers a and b never meet.
+        private static readonly int[] ignored = new int[32];
 
-        // Counts frames (one per UpdateTriggers); Animator uses it for "the frame after".
+        // Counts frames (one per UpdateTriggers); ParticleSystem uses it for "the frame after".
         internal static int FrameCount { get; private set; }
 
         internal static void Register(Collider collider)
@@ -40,7 +42,27 @@ namespace UnityEngine
         {
             colliders.Clear();
             touching.Clear();
+            System.Array.Clear(ignored);
             FrameCount = 0;
+        }
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore)
+            {
+                ignored[layer1] |= 1 << layer2;
+                ignored[layer2] |= 1 << layer1;
+            }
+            else
+            {
+                ignored[layer1] &= ~(1 << layer2);
+                ignored[layer2] &= ~(1 << layer1);
+            }
+        }
+
+        private static bool LayersMeet(Collider a, Collider b)
+        {
+            return (ignored[a.gameObject.layer] & (1 << b.gameObject.layer)) == 0;
         }
 
         private static bool IsLive(Collider c)
@@ -94,8 +116,8 @@ namespace UnityEngine
         }
 
         // Called by the engine once a frame after EngineFrame: OnTriggerEnter/Exit to both objects of
-        // each pair (at least one trigger) that starts or stops touching. As in Unity, a pair that ends
-        // because a collider was disabled, deactivated or destroyed gets no exit.
+        // each pair (at least one trigger, on layers that meet) that starts or stops touching. As in
+        // Unity, a pair that ends because a collider was disabled, deactivated or destroyed gets no exit.
         internal static void UpdateTriggers()
         {
             colliders.RemoveAll(c => c == null);
@@ -107,7 +129,7 @@ namespace UnityEngine
                 {
                     Collider a = live[i];
                     Collider b = live[j];
-                    if ((!a.isTrigger && !b.isTrigger) || SameBody(a, b))
+                    if ((!a.isTrigger && !b.isTrigger) || !LayersMeet(a, b) || SameBody(a, b))
                     {
                         continue;
                     }
