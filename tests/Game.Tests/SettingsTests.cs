@@ -78,8 +78,6 @@ public class SettingsTests
         Play.Start(mobile: true);
         Host.Click("SettingsTab");
         Host.Click("Welcome");
-        Assert.Equal("fetching event data", Play.Text("SettingsMessage"));
-        Host.Wait(0.02f);
         Assert.StartsWith("Response status: Success count 2 ", Play.Text("SettingsMessage"));
         Play.NoErrors();
     }

@@ -133,7 +133,6 @@ public class StartTests
             Host.Click("2, 1");
             Host.Click("ConsumeButton");
         }
-        Host.Wait(0.02f);
 
         Assert.Equal("YOUR_CONSUMED_FOODS_EVENT_ID count: 2", Play.Text("DebugText"));
         Play.NoErrors();
