@@ -46,18 +46,10 @@ namespace UnityEngine
             FrameCount = 0;
         }
 
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        public static void IgnoreLayerCollision(int layer1, int layer2)
         {
-            if (ignore)
-            {
-                ignored[layer1] |= 1 << layer2;
-                ignored[layer2] |= 1 << layer1;
-            }
-            else
-            {
-                ignored[layer1] &= ~(1 << layer2);
-                ignored[layer2] &= ~(1 << layer1);
-            }
+            ignored[layer1] |= 1 << layer2;
+            ignored[layer2] |= 1 << layer1;
         }
 
         private static bool LayersMeet(Collider a, Collider b)
