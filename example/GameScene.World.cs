@@ -434,6 +434,8 @@ public partial class GameScene
         animator.runtimeAnimatorController.AddEvent("Attack", "HitFeedback", 0.5f, 0.25f);
         animator.runtimeAnimatorController.AddEvent("Fire", "HitFeedback", 0.6f, 0.35f);
         animator.runtimeAnimatorController.AddEvent("HeavyAttack", "HitFeedback", 0.8f, 0.45f);
+        animator.runtimeAnimatorController.AddSprite("Body", Sprite("body_0"));
+        animator.runtimeAnimatorController.AddSprite("Hands", Sprite("hands_0"));
         var events = WorldKit.Add<PlayerAnimationEvents>(graphics);
         events.Targeting = targeting;
         events.Equipment = equipment;

@@ -188,6 +188,11 @@ public class InventoryTests
         Assert.Same(scene.Items["Bow"].WorldSprite, scene.Player.Equipment.Weapon.sprite);
         Assert.Null(Host.Find("NoBody"));
         Assert.Equal("Sword", TypeIn("0, 0"));
+
+        Host.Click("EquipmentTab");
+        Host.Drag("ArmorSlot", "4, 0");
+        Engine.Step();
+        Assert.Equal(("body_0", "hands_0"), (scene.Player.Equipment.Armor.sprite.name, scene.Player.Equipment.Hands.sprite.name));
         Play.NoErrors();
     }
 

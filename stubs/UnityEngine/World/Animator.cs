@@ -1,11 +1,12 @@
-// Stand-in for Unity's UnityEngine.Animator and RuntimeAnimatorController (AnimationModule): keeps parameters; a trigger plays its clip, whose event comes at its time, scaled by speed.
+// Stand-in for Unity's UnityEngine.Animator and RuntimeAnimatorController (AnimationModule): keeps parameters; a trigger plays its clip, whose event comes at its time, scaled by speed; the clips' sprites are written to their renderers every frame.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    // The controller's clips are not drawn; what the scripts see of them is the clip a trigger starts:
-    // its length and the animation event at a time in it. The host fills the map, e.g.
-    // AddEvent("Attack", "HitFeedback", 0.5f, 0.25f).
+    // What the scripts see of the controller's clips is the clip a trigger starts: its length and the
+    // animation event at a time in it, and the sprite its clips show on a child renderer, named by its
+    // path under the animator. The host fills the maps, e.g. AddEvent("Attack", "HitFeedback", 0.5f, 0.25f)
+    // and AddSprite("Body", body_0).
     public class RuntimeAnimatorController : Object
     {
         internal struct Clip
@@ -16,10 +17,16 @@ namespace UnityEngine
         }
 
         private readonly Dictionary<string, Clip> clips = new Dictionary<string, Clip>();
+        internal readonly Dictionary<string, Sprite> sprites = new Dictionary<string, Sprite>();
 
         public void AddEvent(string trigger, string message, float length, float eventTime)
         {
             clips[trigger] = new Clip { message = message, length = length, eventTime = eventTime };
+        }
+
+        public void AddSprite(string path, Sprite sprite)
+        {
+            sprites[path] = sprite;
         }
 
         internal bool TryGetClip(string trigger, out Clip clip)
@@ -65,10 +72,19 @@ namespace UnityEngine
             triggers.Clear();
         }
 
-        // Plays the clip on, at speed; its event is sent to this object once its time is passed. When no
-        // clip plays, the first set trigger the controller has a clip for is used up and its clip starts.
+        // Writes the clips' sprites to their renderers, then plays the clip on, at speed; its event is sent
+        // to this object once its time is passed. When no clip plays, the first set trigger the controller
+        // has a clip for is used up and its clip starts.
         internal override void EngineFrame()
         {
+            foreach (var frame in runtimeAnimatorController?.sprites ?? new Dictionary<string, Sprite>())
+            {
+                var renderer = transform.Find(frame.Key)?.GetComponent<SpriteRenderer>();
+                if (renderer != null)
+                {
+                    renderer.sprite = frame.Value;
+                }
+            }
             if (playing is RuntimeAnimatorController.Clip clip)
             {
                 clipTime += Time.deltaTime * speed;
