@@ -36,7 +36,7 @@ public class AudioClipGroup : ScriptableObject
 	public void DebugPlay()
 	{
 		var instance = GameObject.Find("DebugAudioSource");
-		var source = instance.GetComponent<AudioSource>();
+		var source = instance != null ? instance.GetComponent<AudioSource>() : null;
 		if (source != null)
 		{
 			Play(source, true);
@@ -63,6 +63,7 @@ public class AudioClipGroup : ScriptableObject
 		}
 
 		var source = pool.Get();
+		source.spatialBlend = 1f;
 		source.transform.position = position;
 		Play(source);
 	}
@@ -75,26 +76,31 @@ public class AudioClipGroup : ScriptableObject
 		}
 
 		var source = pool.Get();
+		source.spatialBlend = 1f;
 		source.transform.SetParent(target, false);
+		source.transform.localPosition = Vector3.zero;
 		Play(source);
 	}
 
 	/// <summary>
-	/// All public overloads end here; a group with no clips plays nothing and the pooled source is
-	/// not released.
+	/// All public overloads end here; a group with no clips plays nothing and the pooled source goes
+	/// back to the pool.
 	/// </summary>
 	private void Play(AudioSource source, bool editorCall = false)
 	{
 		if (Clips.Length == 0)
 		{
+			if (!editorCall)
+				pool?.Release(source);
 			return;
 		}
 
-		// The gap is the smaller of cooldown and 0.1 seconds, so a cooldown of 2 still allows a
-		// replay after 0.1 s. Outside play mode the check is skipped so the editor menu can always
-		// preview.
-		if (Time.time < timeStamp + Mathf.Min(cooldown, 0.1f) && Application.isPlaying)
+		// No clip plays again until cooldown seconds have passed; the pooled source goes back
+		// unplayed. Outside play mode the check is skipped so the editor menu can always preview.
+		if (Time.time < timeStamp + cooldown && Application.isPlaying)
 		{
+			if (!editorCall)
+				pool?.Release(source);
 			return;
 		}
 		timeStamp = Time.time;
@@ -119,8 +125,7 @@ public class AudioClipGroup : ScriptableObject
 				pool = FindObjectOfType<AudioSourcePool>();
 			}
 			source.Play();
-			// Release waits for the clip length, which ignores pitch, so a pitch below 1 can
-			// release a source while it is still audible.
+			// Release waits for the clip length divided by pitch, so a slowed clip plays to its end.
 			pool?.ReleaseWhenDone(source);
 		}
 	}

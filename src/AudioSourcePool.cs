@@ -23,6 +23,11 @@ public class AudioSourcePool : MonoBehaviour
 		return pool.Get();
 	}
 
+	public void Release(AudioSource source)
+	{
+		pool.Release(source);
+	}
+
 	public void ReleaseWhenDone(AudioSource source)
 	{
 		StartCoroutine(DelayedRelease(source));
@@ -30,7 +35,7 @@ public class AudioSourcePool : MonoBehaviour
 
 	private IEnumerator DelayedRelease(AudioSource source)
 	{
-		yield return new WaitForSeconds(source.clip.length);
+		yield return new WaitForSeconds(source.clip.length / source.pitch);
 		// The pool or the source may have been destroyed during the wait, for example on a scene
 		// change.
 		if(pool != null && source != null)
