@@ -9,8 +9,8 @@ public class ConfirmationPresenter : MonoBehaviour {
     public Text ConfirmText;
     public GameObject Panel;
     /// <summary>
-    /// Holds at most one pending action; it is cleared on close and after confirming, so it never
-    /// runs twice.
+    /// Holds at most one pending action; it is cleared on close and before it runs on confirming,
+    /// so it never runs twice and an action may show a new question.
     /// </summary>
     private Action confirmAction;
 
@@ -25,8 +25,9 @@ public class ConfirmationPresenter : MonoBehaviour {
 
     public void Confirm() {
         Panel.SetActive(false);
-        confirmAction?.Invoke();
+        var action = confirmAction;
         confirmAction = null;
+        action?.Invoke();
     }
 
     public void Show(string question, string confirmText, Action onConfirmed) {

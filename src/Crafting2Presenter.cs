@@ -218,7 +218,7 @@ public class Crafting2Presenter : MonoBehaviour {
     /// <summary>
     /// Quantity is limited so the total output stays between one craft and 50 items. With
     /// CraftedCount 3 and amount 20: 60 is clamped to 50, quantity becomes 16 and the shown count
-    /// stays 50.
+    /// is the 48 items those crafts give.
     /// </summary>
     public void SetQuantity(int amount) {
         quantity = amount;
@@ -235,7 +235,7 @@ public class Crafting2Presenter : MonoBehaviour {
         bool hasMaterials = DisplayMaterials();
         UpdateCraftingButton(hasMaterials);
         ExpText.text = "+" + (quantity * craftedItem.CraftExp) + "exp";
-        CountText.text = string.Format("{0}", count);
+        CountText.text = string.Format("{0}", quantity * outCount);
     }
 
     void ClearCards() {

@@ -120,7 +120,7 @@ public class CraftingMinigamePresenter : MonoBehaviour
         int level = Services.Profile.GetSkill(item.CraftSkill)?.Level ?? 0;
         int levelBonus = (level - item.CraftLevel) / levelsPerBonusHex;
 
-        int freeHexes = UnityEngine.Random.Range(minStatHexes, maxStatHexes) + levelBonus;
+        int freeHexes = UnityEngine.Random.Range(minStatHexes, maxStatHexes + 1) + levelBonus;
         for (int i = 0; i < hexes.Count; i++)
         {
             if (i < freeHexes)
@@ -162,7 +162,7 @@ public class CraftingMinigamePresenter : MonoBehaviour
 
         FreeRerollButton.interactable = (rerolls > 0);
         FreeRerollButton.GetComponent<Image>().overrideSprite = rerolls <= 0 ? InactiveButtonSprite : null;
-        AdRerollButton.interactable = !adWatched;
+        AdRerollButton.interactable = !adWatched && Advertisement.IsReady();
         AdRerollButton.GetComponent<Image>().overrideSprite = !adWatched ? null : InactiveButtonSprite;
         JuiceRerollButton.interactable = Services.Profile.Juice >= JuiceRerollCost;
         JuiceRerollButton.GetComponent<Image>().overrideSprite = Services.Profile.Juice >= JuiceRerollCost ? null : InactiveButtonSprite;

@@ -80,7 +80,7 @@ public class EquipmentPresenter : MonoBehaviour {
         HandleAmmoSlot();
         Panel.SetActive(!Panel.activeSelf);
         TabButton.sprite = Panel.activeSelf ? selectedSprite : defaultSprite;
-        if(Panel.activeSelf) {
+        if(!Panel.activeSelf) {
             CloseSound?.Play();
         }
     }

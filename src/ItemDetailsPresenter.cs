@@ -144,7 +144,7 @@ public class ItemDetailsPresenter : MonoBehaviour
 
         if(DestroyButton != null)
         {
-            DestroyButton.gameObject.SetActive(!item.Type.Unbreakable);
+            DestroyButton.gameObject.SetActive(!item.Type.Unbreakable && slot != null);
         }
 
         if (DestroyButton != null && slot != null && !item.Type.Unbreakable)

@@ -379,7 +379,8 @@ public class ItemSlot : MonoBehaviour, IDragHandler, IPointerClickHandler
         if (IsEmpty())
             return;
         Services.Inventory.AddItem(content);
-        // Clears without removing the listener or raising ContentUpdate.
+        // Clears without raising ContentUpdate.
+        RemoveListener();
         content = null;
         UpdateDisplay();
     }

@@ -234,7 +234,7 @@ public class ShopPresenter : MonoBehaviour
         activeCards.ForEach(card => card.SetPlayerJuice(juice));
     }
 
-    private void OnApplicationQuit()
+    private void OnDestroy()
     {
         CleanUp();
     }

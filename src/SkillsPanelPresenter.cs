@@ -47,7 +47,7 @@ public class SkillsPanelPresenter : MonoBehaviour
         RefreshSkillGroups(null);
     }
 
-    private void OnApplicationQuit()
+    private void OnDestroy()
     {
         Services.Profile.ExpGained -= ValueRefresh;
         Services.Profile.NewSkillLearned -= RefreshSkillGroups;

@@ -47,12 +47,11 @@ public class StatsBarPresenter : MonoBehaviour
         profile.EssenceUpdated += SetEssence;
         profile.JuiceUpdated += SetJuice;
         player.HealthUpdate += SetHealth;
-        // The ammo handler added below is not removed in CleanUp.
         player.Equipment.OnEqupmentUpdated += SetEquipment;
         player.Equipment.OnAmmoCountUpdated += SetAmmoCount;
     }
 
-    void OnApplicationQuit()
+    void OnDestroy()
     {
         CleanUp();
     }
@@ -69,6 +68,7 @@ public class StatsBarPresenter : MonoBehaviour
         {
             player.HealthUpdate -= SetHealth;
             player.Equipment.OnEqupmentUpdated -= SetEquipment;
+            player.Equipment.OnAmmoCountUpdated -= SetAmmoCount;
         }
     }
 

@@ -152,12 +152,12 @@ public class CraftingTests
     {
         Random.InitState(3);
         var scene = RollForge();
-        Assert.InRange(scene.Minigame.hexes.Count(hex => hex.Stat != null), 2, 4);
+        Assert.InRange(scene.Minigame.hexes.Count(hex => hex.Stat != null), 2, 5);
 
         Host.Click("FinishButton");
         Services.Profile.AddExp(scene.Skills["Smithing"], (int)PlayerSkill.TotalExpTable[11]);
         scene.Minigame.Init(scene.Items["StoneSword"]);
 
-        Assert.InRange(scene.Minigame.hexes.Count(hex => hex.Stat != null), 4, 6);
+        Assert.InRange(scene.Minigame.hexes.Count(hex => hex.Stat != null), 4, 7);
     }
 }
