@@ -35,7 +35,7 @@ public class Enemy : MonoBehaviour
 
 		public override void Exit(Enemy enemy)
 		{
-			enemy.navAgent.speed = enemy.Data.MoveSpeed / 2f;
+			enemy.navAgent.speed = enemy.Data.MoveSpeed;
 		}
 
 		public override void Tick(Enemy enemy)
@@ -127,6 +127,12 @@ public class Enemy : MonoBehaviour
 			// the agent from sliding while it is halted.
 			enemy.navAgent.isStopped = true;
 			enemy.navAgent.velocity = Vector3.zero;
+		}
+
+		public override void Exit(Enemy enemy)
+		{
+			// A fight that ends within StoppingTime of an attack must not leave the agent halted.
+			enemy.navAgent.isStopped = false;
 		}
 	}
 

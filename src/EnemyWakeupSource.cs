@@ -19,7 +19,7 @@ public class EnemyWakeupSource : MonoBehaviour
 
 		// Only enemies reachable within a 15 unit path are aggroed, which stops aggro through
 		// walls.
-		if (path.SqrLength() > 15f * 15f)
+		if (path.status != NavMeshPathStatus.PathComplete || path.SqrLength() > 15f * 15f)
 		{
 			return;
 		}

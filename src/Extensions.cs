@@ -45,8 +45,7 @@ public static class Extensions
     }
 
     /// <summary>
-    /// Sums squared segment lengths, which is not the squared total length: segments of 3 and 4
-    /// give 9 + 16 = 25, not 49. A null path gives 0.
+    /// The squared total length: segments of 3 and 4 give 7 * 7 = 49. A null path gives 0.
     /// </summary>
     public static float SqrLength(this NavMeshPath path)
     {
@@ -55,9 +54,9 @@ public static class Extensions
         float length = 0;
         for (int i = 0; i < path.corners.Length - 1; i++)
         {
-            length += path.corners[i].SqrDistance(path.corners[i + 1]);
+            length += Vector3.Distance(path.corners[i], path.corners[i + 1]);
         }
-        return length;
+        return length * length;
     }
 
     /// <summary>

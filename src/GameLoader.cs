@@ -133,6 +133,8 @@ public class GameLoader : MonoBehaviour {
     }
 
     public void LoadLocal() {
+        // A local game has no time away to heal for.
+        appMinimized = DateTime.Now;
         Game.SetActive(true);
         // Works on a copy so DefaultProfile is never changed during play.
         ActiveProfile = Instantiate(DefaultProfile);
@@ -304,6 +306,10 @@ public class GameLoader : MonoBehaviour {
     }
 
     private void QuickSaveGoogle() {
+        // Nothing is committed before a profile has loaded and a save slot is open.
+        if (ActiveProfile == null || openSave == null) {
+            return;
+        }
         // The recorded play time lets OnLoadOpened compare saves later; playTime is in seconds.
         TimeSpan gameTime = TimeSpan.FromSeconds(playTime);
 

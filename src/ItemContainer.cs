@@ -11,7 +11,7 @@ public class ItemContainer {
     public const int Width = 5;
     public const int Height = 5;
     [SerializeField]
-    private List<ItemContainerContent> contents;
+    private List<ItemContainerContent> contents = new List<ItemContainerContent>();
 
     /// <summary>
     /// Positions must lie within 0..4 on both axes or indexing throws. Item types are resolved

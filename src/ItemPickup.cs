@@ -32,11 +32,11 @@ public class ItemPickup : MonoBehaviour
     void Start()
     {
         Renderer.sprite = items.Type?.Icon;
-        if (Renderer.sprite == null)
-            return;
         // Sprite height in world units; half of it is added to the bounce so the sprite's bottom
-        // edge, not its centre, rests at the curve's value.
-        spriteHeight = Renderer.sprite.rect.height / Renderer.sprite.pixelsPerUnit;
+        // edge, not its centre, rests at the curve's value. An item with no icon bounces from the
+        // ground.
+        if (Renderer.sprite != null)
+            spriteHeight = Renderer.sprite.rect.height / Renderer.sprite.pixelsPerUnit;
 
         InitDropSequence();
     }

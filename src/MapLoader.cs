@@ -86,10 +86,10 @@ public class MapLoader : MonoBehaviour
         {
             var mesh = tileLoader.GetComponent<MeshFilter>()?.sharedMesh;
 
-            if (mesh)
+            if (mesh && !tileLoader.GetComponent<MeshCollider>())
             {
-                // Colliders are added only to tiles that already have a mesh, so they match what
-                // is drawn.
+                // Colliders are added only to tiles that already have a mesh and none yet, so they
+                // match what is drawn.
                 tileLoader.gameObject.AddComponent<MeshCollider>();
                 var meshCollider = tileLoader.GetComponent<MeshCollider>();
                 meshCollider.sharedMesh = mesh;
@@ -110,7 +110,9 @@ public class MapLoader : MonoBehaviour
         {
             foreach (var c in Active.chunks)
             {
-                LoadChunk(c);
+                // A chunk that is already loaded keeps its loader, so a second Load adds no copies.
+                if (GetIfLoaded(c) == null)
+                    LoadChunk(c);
             }
         }
         else if (map.chunks.Count == 0)
@@ -218,6 +220,8 @@ public class MapLoader : MonoBehaviour
             return null;
 
         var obj = detailChunks.Find($"{split[0]} {split[1]}");
+        if (!obj)
+            return null;
 
         var loader = obj.GetComponent<DetailChunkLoader>();
         return loader.GetById(id);

@@ -174,7 +174,8 @@ public class Player : MonoBehaviour
 
     public void Heal(int amount)
     {
-        if (amount < 1)
+        // A dead player is not healed before Respawn restores full life.
+        if (amount < 1 || IsDead)
         {
             return;
         }
@@ -293,12 +294,12 @@ public class Player : MonoBehaviour
             return;
         }
 
-        // Health is kept between 0 and max life, and reaching 0 triggers death.
+        // Health is kept between 0 and max life, and reaching 0 triggers death once.
         health = Mathf.Clamp(value, 0, stats[StatType.Life].EffectiveValue);
         StatusBar.SetBarValue((float)health / stats[StatType.Life].EffectiveValue);
         HealthUpdate?.Invoke(health);
 
-        if (health == 0)
+        if (health == 0 && !IsDead)
         {
             Die();
         }

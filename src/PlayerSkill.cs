@@ -90,13 +90,12 @@ public class PlayerSkill
 
     public float LevelPercentage()
     {
-        if (Type == default)
+        // A group has no experience of its own to measure, as in ProgressText.
+        if (Type == default || Type.IsGroupSkill())
         {
             return 0f;
         }
 
-        // For group skills this mixes the group's own experience with the summed level, so the
-        // result does not track the children.
         return (float)ExpThisLevel / (float)ExpToNext[Level];
     }
 

@@ -129,9 +129,10 @@ public class Resource : MonoBehaviour, IInteractable, IProgressable
 
     public InteractionResult AddProgress(Player player)
     {
-        // Each hit adds stat minus armor; with stat 30 and armor 10, five hits reach 100.
+        // Each hit adds stat minus armor; with stat 30 and armor 10, five hits reach 100. A hit
+        // too weak to add anything takes nothing away.
         var progressDelta = player.GetValue(InteractionStat) - ResourceArmor;
-        progress += progressDelta;
+        progress += Mathf.Max(progressDelta, 0);
         
         ProgressUpdate.Raise(this);
         AnimateFeedback();

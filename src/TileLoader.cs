@@ -61,6 +61,7 @@ public class TileLoader : MonoBehaviour
     {
         tile.Visuals = gameObject;
         Tile = tile;
+        Height = tile.Height;
         SetNeighbourReferences();
         
         UpdateTransform(tile.Height);

@@ -78,9 +78,15 @@ public class MapTests
     public void TileMeshesAreSharedByEqualNeighbourHeightsAndAddHeightAndLevelRedrawNeighbours()
     {
         var scene = Play.Start();
+        var map = scene.MapAsset;
+        // The editor's Load runs on a map with nothing loaded: the streamed chunk goes first.
+        scene.Map.loadingTarget = new GameObject("Far").transform;
+        scene.Map.loadingTarget.position = new Vector3(100f, 0f, 0f);
+        Engine.Step();
+        scene.Map.loadingTarget = null;
+        map[2, 7].Height = 2;
         scene.Map.Load();
         Engine.Step();
-        var map = scene.MapAsset;
         var tile = map[5, 5];
         var flat = MeshOf(tile);
 
@@ -99,6 +105,9 @@ public class MapTests
         Assert.All(tile.AllNeighgbours, neighbour => Assert.Equal(1, neighbour.Height));
         Assert.Same(flat, MeshOf(tile));
         Assert.NotSame(flat, MeshOf(map[5, 3]));
+
+        map[2, 7].Visuals.GetComponent<TileLoader>().Level(1);
+        Assert.All(map[2, 7].AllNeighgbours, neighbour => Assert.Equal(2, neighbour.Height));
         Play.NoErrors();
     }
 

@@ -76,6 +76,20 @@ public class SaveTests
     }
 
     [Fact]
+    public void APauseBeforeTheSaveSlotIsOpenCommitsNothing()
+    {
+        GameScene.Build(mobile: true).Start();
+        Engine.Pause(true);
+        Assert.DoesNotContain(Host.Show(), line => line.StartsWith("DebugText: Game saved"));
+
+        Engine.Pause(false);
+        Host.Wait(1f);
+        Engine.Pause(true);
+        Assert.Contains(Host.Show(), line => line.StartsWith("DebugText: Game saved"));
+        Play.NoErrors();
+    }
+
+    [Fact]
     public void ASaveThatDoesNotDecryptStartsANewGame()
     {
         PlayGamesPlatform.ResetForTests();

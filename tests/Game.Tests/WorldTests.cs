@@ -97,6 +97,7 @@ public class WorldTests
         var slime = Slime();
         Host.TapGround(-7f, -10f);
         Assert.True(Play.Until(() => slime.IsAngry, 10f));
+        Assert.Equal(slime.Data.MoveSpeed, slime.GetComponent<UnityEngine.AI.NavMeshAgent>().speed);
 
         Host.TapGround(0f, 0f);
         Assert.True(Play.Until(() => !slime.IsAngry, 15f));
@@ -147,6 +148,47 @@ public class WorldTests
         Assert.False(scene.Player.IsDead);
         Assert.InRange(Flat(scene.Player.transform.position, scene.PlayerRespawn.position), 0f, 0.01f);
         Assert.Equal(scene.Player.GetValue(StatType.Life), scene.Player.GetHealth());
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void WhileDeadARegenTickAndAnEndingBuffNeitherHealNorKillAgain()
+    {
+        var scene = Play.Start();
+        scene.Player.Hurt(1);
+        Assert.True(Play.Until(() => Play.Text("Health") == "12", 10f));
+        Host.Click("3, 1");
+        Host.Click("ConsumeButton");
+        Host.Wait(27.5f);
+
+        scene.Player.Hurt(1000);
+        Host.Wait(2.8f);
+        Assert.True(scene.Player.IsDead);
+        Assert.Equal("0", Play.Text("Health"));
+        Assert.Equal("90", Play.Text("Essence"));
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void SoundsWaitOutTheirCooldownAndPlayAtAPositionIn3D()
+    {
+        var scene = Play.Start();
+        int Playing() => UnityEngine.Object.FindObjectsOfType<AudioSource>().Length;
+        var idle = Playing();
+        scene.Sound.cooldown = 1f;
+        Host.Wait(1.1f);
+
+        scene.Sound.Play();
+        scene.Sound.Play();
+        Assert.Equal(idle + 1, Playing());
+        Host.Wait(0.5f);
+        scene.Sound.Play();
+        Assert.Equal(idle, Playing());
+
+        Host.Wait(0.6f);
+        scene.Sound.Play(new Vector3(2f, 0f, 0f));
+        var source = UnityEngine.Object.FindObjectsOfType<AudioSource>().Single(playing => playing.clip != null);
+        Assert.Equal(1f, source.spatialBlend);
         Play.NoErrors();
     }
 
