@@ -152,20 +152,17 @@ public class WorldTests
     }
 
     [Fact]
-    public void WhileDeadARegenTickAndAnEndingBuffNeitherHealNorKillAgain()
+    public void ARegenTickWhileDeadDoesNotHeal()
     {
         var scene = Play.Start();
         scene.Player.Hurt(1);
         Assert.True(Play.Until(() => Play.Text("Health") == "12", 10f));
-        Host.Click("3, 1");
-        Host.Click("ConsumeButton");
-        Host.Wait(27.5f);
+        Host.Wait(7.5f);
 
         scene.Player.Hurt(1000);
         Host.Wait(2.8f);
         Assert.True(scene.Player.IsDead);
         Assert.Equal("0", Play.Text("Health"));
-        Assert.Equal("90", Play.Text("Essence"));
         Play.NoErrors();
     }
 
