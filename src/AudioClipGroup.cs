@@ -91,7 +91,9 @@ public class AudioClipGroup : ScriptableObject
 		if (Clips.Length == 0)
 		{
 			if (!editorCall)
+			{
 				pool?.Release(source);
+			}
 			return;
 		}
 
@@ -100,7 +102,9 @@ public class AudioClipGroup : ScriptableObject
 		if (Time.time < timeStamp + cooldown && Application.isPlaying)
 		{
 			if (!editorCall)
+			{
 				pool?.Release(source);
+			}
 			return;
 		}
 		timeStamp = Time.time;
