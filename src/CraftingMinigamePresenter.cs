@@ -27,11 +27,11 @@ public class DebugText : MonoBehaviour
 
     public static void Write(string text)
     {
-        DebugText msg = FindObjectOfType<DebugText>();
-        if ((object)msg == null)
+        DebugText debugText = FindObjectOfType<DebugText>();
+        if (debugText == null)
             return;
 
-        msg.WriteLine(text);
+        debugText.WriteLine(text);
     }
 
     public static void ReportEventCount(string eventId)
@@ -245,7 +245,7 @@ public class CraftingMinigamePresenter : MonoBehaviour
         {
             Advertisement.Show("rewardedVideo", new ShowOptions()
             {
-                resultCallback = OnAddShown
+                resultCallback = OnAdShown
             });
         }
     }
@@ -266,7 +266,7 @@ public class CraftingMinigamePresenter : MonoBehaviour
         }
     }
 
-    void OnAddShown(ShowResult showResult)
+    void OnAdShown(ShowResult showResult)
     {
         switch (showResult)
         {

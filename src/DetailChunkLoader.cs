@@ -23,8 +23,8 @@ public class DetailChunkLoader : MonoBehaviour
     {
         // Searches inactive children too, since GetComponentsInChildren finds them. The first
         // matching id wins.
-        var aux = GetComponentsInChildren<IdentifiedMapDetail>();
-        foreach (var detail in aux)
+        var details = GetComponentsInChildren<IdentifiedMapDetail>();
+        foreach (var detail in details)
         {
             if (detail.DetailId.Equals(Id))
             {

@@ -230,7 +230,7 @@ public class Enemy : MonoBehaviour
 	/// </summary>
 	private bool SpriteShouldBeFlipped => navAgent.destination.x < transform.position.x;
 
-	private float LifePercent => (float)health / (float)Data.MaxHealth;
+	private float LifePercent => (float)health / Data.MaxHealth;
 
 	private bool TargetInRange => 
 		(projectileSpawn.position.SqrDistance(player.CenterPosition)

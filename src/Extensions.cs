@@ -12,10 +12,10 @@ public static class Extensions
 
     public static float SqrDistance(this Vector3 vector3, Vector3 other)
     {
-        float num = vector3.x - other.x;
-        float num2 = vector3.y - other.y;
-        float num3 = vector3.z - other.z;
-        return num * num + num2 * num2 + num3 * num3;
+        float dx = vector3.x - other.x;
+        float dy = vector3.y - other.y;
+        float dz = vector3.z - other.z;
+        return dx * dx + dy * dy + dz * dz;
     }
 
     public static float SqrDistanceIgnoreY(this Vector3 vector3, Vector3 other)

@@ -166,9 +166,9 @@ public class Inventory : MonoBehaviour
         }
 
         // Every slot is cleared first, so slots missing from the save end up empty.
-        foreach (ItemSlot content in itemSlots)
+        foreach (ItemSlot slot in itemSlots)
         {
-            content.SilentClear();
+            slot.SilentClear();
         }
 
         foreach (InventoryContent content in contents)
@@ -189,9 +189,9 @@ public class Inventory : MonoBehaviour
     [ContextMenu("Clear")]
     public void Clear()
     {
-        foreach (ItemSlot content in itemSlots)
+        foreach (ItemSlot slot in itemSlots)
         {
-            content.SilentClear();
+            slot.SilentClear();
         }
     }
 

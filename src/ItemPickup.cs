@@ -108,8 +108,7 @@ public class ItemPickup : MonoBehaviour
 
     void OnTriggerEnter(Collider other)
     {
-        var c = other.GetComponent<ItemCollector>();
-        collector = c;
+        collector = other.GetComponent<ItemCollector>();
         // The trigger turns off once a collector is found, so a second collider cannot replace it
         // mid-flight.
         pickupArea.enabled = (collector == null);

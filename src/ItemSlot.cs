@@ -294,10 +294,10 @@ public class ItemSlot : MonoBehaviour, IDragHandler, IPointerClickHandler
 
     public int RemoveCount(int count)
     {
-        // Returns how many were actually removed as reported by Item.RemoveCount.
-        var removed = content.RemoveCount(count);
+        // Returns how many could not be removed, as reported by Item.RemoveCount.
+        var rest = content.RemoveCount(count);
         UpdateDisplay();
-        return removed;
+        return rest;
     }
 
     /// <summary>

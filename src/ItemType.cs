@@ -225,13 +225,13 @@ public class ItemType : ScriptableObject
             return 0;
         int essence = BaseEssenceValue; 
 
-        foreach(var iter in Crafting2Recipy)
+        foreach(var cost in Crafting2Recipy)
         {
-            if(iter == null || iter.ItemType == null)
+            if(cost == null || cost.ItemType == null)
                 continue;
-            essence += iter.ItemType.GetEssenceValue(depth - 1) * iter.Amount;
+            essence += cost.ItemType.GetEssenceValue(depth - 1) * cost.Amount;
         }
-        return (int)Mathf.Ceil((float)essence / (float)Mathf.Max(CraftedCount,1));
+        return (int)Mathf.Ceil((float)essence / Mathf.Max(CraftedCount,1));
     }
 }
 

@@ -80,9 +80,9 @@ public class PlayStore : IStoreListener
         return PurchaseProcessingResult.Pending;
     }
 
-    public void OnPurchaseFailed(Product i, PurchaseFailureReason p)
+    public void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason)
     {
-        DebugText.Write($"Purchase failed {p}");
+        DebugText.Write($"Purchase failed {failureReason}");
     }
 }
 

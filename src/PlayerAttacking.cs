@@ -14,7 +14,7 @@ public class PlayerAttacking : MonoBehaviour
     #endregion
     #region references
     [Header("References")]
-    private ProjectileSystem ps;
+    private ProjectileSystem projectileSystem;
     public PlayerTargeting playerTargeting;
     public Player player;
     public Animator animator;
@@ -33,8 +33,8 @@ public class PlayerAttacking : MonoBehaviour
     private void Start()
     {
         // Attacking is disabled when the scene has no projectile system.
-        ps = FindObjectOfType<ProjectileSystem>();
-        if(ps == null)
+        projectileSystem = FindObjectOfType<ProjectileSystem>();
+        if(projectileSystem == null)
         {
             enabled = false;
         }
@@ -55,8 +55,8 @@ public class PlayerAttacking : MonoBehaviour
             return;
         }
 
-        var difference = Vector3.SqrMagnitude(transform.position - Target.transform.position);
-        if(difference > sqrRange)
+        var sqrDistance = Vector3.SqrMagnitude(transform.position - Target.transform.position);
+        if(sqrDistance > sqrRange)
         {
             return;
         }
@@ -104,7 +104,7 @@ public class PlayerAttacking : MonoBehaviour
         ProjectileInfo projectileToUse = WeaponProjectile ?? UnarmedProjectile;
         // Radial shots start from the body center, others from the weapon.
         Vector3 spawnPoint = projectileToUse.Type == ShotType.Radial ? player.CenterPosition : Weapon.position;
-        ps.PlayerFire(spawnPoint, difference, projectileToUse, player.GetValue(StatType.Damage));
+        projectileSystem.PlayerFire(spawnPoint, difference, projectileToUse, player.GetValue(StatType.Damage));
 
         player.Equipment.DamageWeapon(1);
 

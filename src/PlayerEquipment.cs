@@ -127,8 +127,7 @@ public class PlayerEquipment : MonoBehaviour
             caller.Mobility.Content
         };
 
-        var prefabProjectile = weapon?.Type?.Projectile;
-        Attacking.SetWeaponProjectile(prefabProjectile);
+        Attacking.SetWeaponProjectile(weapon?.Type?.Projectile);
 
         Weapon.sprite = weapon?.Type?.WorldSprite;
         PickAxe.sprite = caller.Pick.Content?.Type?.WorldSprite;

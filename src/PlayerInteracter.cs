@@ -18,9 +18,9 @@ public class PlayerInteracter : MonoBehaviour
     /// <summary>
     /// Returns whether the interaction keeps going. A result not handled here throws.
     /// </summary>
-    public bool Interact(IInteractable stuff)
+    public bool Interact(IInteractable interactable)
     {
-        switch (stuff.Interact())
+        switch (interactable.Interact())
         {
             case InteractionResult.Done:
                 Target = null;

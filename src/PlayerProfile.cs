@@ -42,7 +42,6 @@ public class PlayerProfile : ScriptableObject
         rerolls = new ProtectedInt(SavedRerolls);
         for (var i = 0; i < Skills.Count; i++)
         {
-            var skill = Skills[i];
             // Skills serialize by typeString, so Type must be looked up again after loading.
             Skills[i].ReloadType();
         }

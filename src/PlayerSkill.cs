@@ -96,7 +96,7 @@ public class PlayerSkill
             return 0f;
         }
 
-        return (float)ExpThisLevel / (float)ExpToNext[Level];
+        return (float)ExpThisLevel / ExpToNext[Level];
     }
 
     public string ProgressText()

@@ -26,7 +26,7 @@ public class PlayerTargeting : MonoBehaviour
 
     public PlayerEquipment Equipment;
 
-    private EnemySystem es;
+    private EnemySystem enemySystem;
     private Camera myCamera;
     private Plane movementPlane;
     private Vector3 targetPosition;
@@ -251,8 +251,8 @@ public class PlayerTargeting : MonoBehaviour
 
     private void Start()
     {
-        es = FindObjectOfType<EnemySystem>();
-        if (es == null)
+        enemySystem = FindObjectOfType<EnemySystem>();
+        if (enemySystem == null)
         {
             // Without an EnemySystem, Idle's auto-targeting would dereference null, so the whole
             // component is switched off.
@@ -387,7 +387,7 @@ public class PlayerTargeting : MonoBehaviour
     private void TargetClosestEnemy()
     {
         // Passes Range squared, so the lookup works in squared distance.
-        var closest = es.GetClosest(transform.position, Range * Range);
+        var closest = enemySystem.GetClosest(transform.position, Range * Range);
 
         if (closest != null && closest.IsAngry)
         {

@@ -25,16 +25,16 @@ public class ProgressPanelPresenter : MonoBehaviour
     /// <summary>
     /// A null or non-IProgressable argument leaves the panel unchanged.
     /// </summary>
-    public void OnProgressChange (IProgressable wörkwörk)
+    public void OnProgressChange (IProgressable work)
     {
-        if(wörkwörk == null)
+        if(work == null)
         {
             return;
         }
 
         gameObject.SetActive(true);
-        actionName.text = wörkwörk.GetWorkName();
-        progressBar.fillAmount = wörkwörk.GetProgress();
+        actionName.text = work.GetWorkName();
+        progressBar.fillAmount = work.GetProgress();
         timestamp = Time.time;
     }
 }

@@ -34,22 +34,22 @@ public class ProjectileInfo {
     }
 
     //Returns true if hit something
-    public bool Tick(EnemySystem es, Player player) {
+    public bool Tick(EnemySystem enemySystem, Player player) {
         Transform.position += MovementDelta;
 
         if (ShotByPlayer) {
-            Enemy e = es.GetClosest(Transform.position, 0.5f);
-            if (e != null) {
+            Enemy enemy = enemySystem.GetClosest(Transform.position, 0.5f);
+            if (enemy != null) {
                 HitParticle?.Play(Transform.position);
                 HitSound?.Play(Transform.position);
-                e.Hurt(Damage);
+                enemy.Hurt(Damage);
                 return true;
             }
         } else {
             // Squared distance, so 0.15 means a hit radius of about 0.39 units, with no square
             // root taken.
-            float distance = Transform.position.SqrDistance(player.CenterPosition);
-            if (distance < 0.15f) {
+            float sqrDistance = Transform.position.SqrDistance(player.CenterPosition);
+            if (sqrDistance < 0.15f) {
                 HitParticle?.Play(Transform.position);
                 HitSound?.Play(Transform.position);
                 player.Hurt(Damage);

@@ -8,7 +8,7 @@ public class ProjectileSystem : MonoBehaviour
 
 	public List<ProjectileInfo> Active = new List<ProjectileInfo>();
 
-	private EnemySystem es;
+	private EnemySystem enemySystem;
 	private Player player;
 
 	private void Start()
@@ -18,11 +18,11 @@ public class ProjectileSystem : MonoBehaviour
 
 	private void Initialize()
 	{
-		es = FindObjectOfType<EnemySystem>();
+		enemySystem = FindObjectOfType<EnemySystem>();
 		player = FindObjectOfType<Player>();
 
 		// Disables itself without an enemy system or player. Firing retries initialization.
-		enabled = (es != null && player != null);
+		enabled = (enemySystem != null && player != null);
 	}
 
 	public void EnemyFire(Vector3 from, Vector3 direction, ProjectileInfo info)
@@ -128,7 +128,7 @@ public class ProjectileSystem : MonoBehaviour
 		for (int i = Active.Count - 1; i >= 0; i--)
 		{
 			var info = Active[i];
-			var didHit = info.Tick(es, player);
+			var didHit = info.Tick(enemySystem, player);
 
 			if (didHit)
 			{

@@ -127,9 +127,9 @@ public class ProtectedInt
         savedChecksum = Checksum();
     }
 
-    public void Subtract(int addition)
+    public void Subtract(int subtraction)
     {
-        Add(-addition);
+        Add(-subtraction);
     }
 
     // https://stackoverflow.com/questions/2389385/how-can-i-combine-two-hashes-in-c

@@ -45,7 +45,7 @@ public class Resource : MonoBehaviour, IInteractable, IProgressable
 
 
     private int progress;
-    private const int tempTotalProgressVariable = 100; 
+    private const int TotalProgress = 100; 
 
     private const string ChoppedTreesEventId = "YOUR_PLAY_GAMES_EVENT_ID";
 
@@ -139,7 +139,7 @@ public class Resource : MonoBehaviour, IInteractable, IProgressable
 
         // Completion is checked before the strength check, so a finishing hit never reports
         // StrengthTooLow.
-        if (progress >= tempTotalProgressVariable)
+        if (progress >= TotalProgress)
         {
             CollectResource();
 
@@ -197,7 +197,7 @@ public class Resource : MonoBehaviour, IInteractable, IProgressable
     public float GetProgress()
     {
         // Progress can overshoot 100 on the final hit, so it is clamped to 0..1.
-        return Mathf.Clamp01(progress / ((float) tempTotalProgressVariable));
+        return Mathf.Clamp01(progress / (float)TotalProgress);
     }
 
     [ContextMenu("Respawn")]

@@ -105,14 +105,14 @@ public class SettingsPresenter : MonoBehaviour
             WelcomeCallback);
     }
 
-    private void WelcomeCallback(ResponseStatus arg1, IEvent @event)
+    private void WelcomeCallback(ResponseStatus status, IEvent @event)
     {
-        msg.text = string.Format("Response status: {0} ", arg1);
+        msg.text = string.Format("Response status: {0} ", status);
         // A null event leaves only the response status on screen.
         if (@event == null)
         {
             return;
         }
-        msg.text = string.Format("Response status: {0} count {1} desc:{2}  ", arg1, @event.CurrentCount, @event.Description);
+        msg.text = string.Format("Response status: {0} count {1} desc:{2}  ", status, @event.CurrentCount, @event.Description);
     }
 }

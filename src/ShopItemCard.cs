@@ -90,10 +90,10 @@ public class ShopItemCard : MonoBehaviour
         target.sprite = myItem.StoreIcon;
         // Clamping to Count, not Count - 1, lets an out-of-range quality fall through the check
         // below and keep the current material.
-        int childIndex = Mathf.Clamp(myItem.Quality, 0, QualityMaterials.Count);
-        if (childIndex < QualityMaterials.Count && childIndex >= 0)
+        int quality = Mathf.Clamp(myItem.Quality, 0, QualityMaterials.Count);
+        if (quality < QualityMaterials.Count && quality >= 0)
         {
-            target.material = QualityMaterials[childIndex];
+            target.material = QualityMaterials[quality];
         }
         target.rectTransform.localScale = new Vector3(myItem.IconScale, myItem.IconScale, 1f);
     }
@@ -139,9 +139,7 @@ public class ShopItemCard : MonoBehaviour
 
     private void UpdateCountAndPrice()
     {
-        // The post-decrement has no effect because the clamp result overwrites count, so this only
-        // bounds count to 1..50.
-        count = Mathf.Clamp(count--, 1, 50);
+        count = Mathf.Clamp(count, 1, 50);
         countField.text = string.Format("{0}", count);
         // The item's price scales with the count, so SetCount must run before the price text and
         // the affordability check read it.
