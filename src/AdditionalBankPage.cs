@@ -6,7 +6,7 @@ public class AdditionalBankPage : IStoreItem
     [SerializeField] string name;
     [SerializeField] int price;
     [SerializeField] Sprite icon;
-    const int MaxTabs = 4;
+    public const int MaxTabs = 4;
     [SerializeField] float iconScale = 1f;
 
     public string StoreTitle => name;

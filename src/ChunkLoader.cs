@@ -29,7 +29,7 @@ public class ChunkLoader : MonoBehaviour
         }
         // A chunk spans 10 hexes of width sqrt(3) horizontally and 10 rows of 1.5 depth, with z
         // growing negative.
-        transform.position = new Vector3(1.7320508f * chunk.Sector.x * 10f, 0, -1.5f * chunk.Sector.y * 10);
+        transform.position = new Vector3(1.7320508f * chunk.Sector.x * ChunkSize, 0, -1.5f * chunk.Sector.y * ChunkSize);
 
         name = $"Chunk: {this.Chunk.Sector}";
         // Per-tile loaders are used when present, and TileLoaders[i] must exist for every one of
@@ -96,7 +96,7 @@ public class ChunkLoader : MonoBehaviour
         float offsetEven = (y % 2 == 0) ? 0 : hexSide;
         
         // The height argument is always 0 here; real elevation is added separately.
-        return new Vector3(2 * x * hexSide + offsetEven, height * 0.3f, -1.5f * y); 
+        return new Vector3(2 * x * hexSide + offsetEven, height * TileLoader.HeightStep, -1.5f * y); 
     }
 
     public void Redraw()

@@ -88,9 +88,9 @@ public class Enemy : MonoBehaviour
 
 		public override void Tick(Enemy enemy)
 		{
-			// 100 is a 10 unit squared distance from the spawn point. Past it the enemy gives up
+			// ChaseSqrDistance is 10 units from the spawn point, squared. Past it the enemy gives up
 			// and heads home.
-			if(enemy.transform.position.SqrDistanceIgnoreY(enemy.mySpawn.transform.position) >= 100f)
+			if(enemy.transform.position.SqrDistanceIgnoreY(enemy.mySpawn.transform.position) >= ChaseSqrDistance)
 			{
 				enemy.EnterState(Return);
 				return;

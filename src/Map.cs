@@ -56,7 +56,7 @@ public class Chunk
 
     public Vector3 WorldPos()
     {
-        return new Vector3(17.32f * Sector.x + 8.6f, 0, -1.5f * Sector.y * 10f - 10 / 2 * 1.5f);
+        return new Vector3(17.32f * Sector.x + 8.6f, 0, -1.5f * Sector.y * ChunkSize - ChunkSize / 2 * 1.5f);
     }
 }
 

@@ -359,7 +359,7 @@ public class PlayerProfile : ScriptableObject
     public void AddBankTab()
     {
         // The bank holds at most four tabs. Further calls do nothing.
-        if (Bank.Count < 4)
+        if (Bank.Count < AdditionalBankPage.MaxTabs)
         {
             Bank.Add(new ItemContainer());
         }

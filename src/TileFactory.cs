@@ -72,14 +72,14 @@ public class TileFactory : MonoBehaviour
                 AddCombine(combineInstances, outerEdgeMesh, rot, 0f, localPosition);
 
 
-                var currentVerticalOffset = -0.3f;
+                var currentVerticalOffset = -TileLoader.HeightStep;
                 // Adds one edge per extra step: deltas -3 and -2 give cornerOuter, one flipped
                 // edge at -0.3, and the top at -0.6.
                 for (int j = -1; j > Mathf.Max(heightLeft, heightRight); j--)
                 {
                     outerEdgeMesh = edgesFlipped.GetRandom();
                     AddCombine(combineInstances, outerEdgeMesh, rot, currentVerticalOffset, localPosition);
-                    currentVerticalOffset -= 0.3f;
+                    currentVerticalOffset -= TileLoader.HeightStep;
                 }
 
                 outerEdgeMesh = edgeTops.GetRandom();
@@ -91,14 +91,13 @@ public class TileFactory : MonoBehaviour
                 var valleyEdgeMesh = edgeBottoms.GetRandom();
                 AddCombine(combineInstances, valleyEdgeMesh, rot, 0f, localPosition);
 
-                var currentVerticalOffset = 0.3f;
-                // Deltas 3 and 2 give a bottom, one edge at 0.3, and the inner corner at 0.6; 0.3
-                // matches TileLoader.HeightStep.
+                var currentVerticalOffset = TileLoader.HeightStep;
+                // Deltas 3 and 2 give a bottom, one edge at 0.3, and the inner corner at 0.6.
                 for (int j = 1; j < Mathf.Min(heightLeft, heightRight); j++)
                 {
                     valleyEdgeMesh = edges.GetRandom();
                     AddCombine(combineInstances, valleyEdgeMesh, rot, currentVerticalOffset, localPosition);
-                    currentVerticalOffset += 0.3f;
+                    currentVerticalOffset += TileLoader.HeightStep;
                 }
 
 

@@ -25,7 +25,7 @@ public class TileLoader : MonoBehaviour
 
     private TileDescription lastDraw;
     
-    private const float HeightStep = 0.3f;
+    public const float HeightStep = 0.3f;
 
     public void Start()
     {
