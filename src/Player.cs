@@ -139,10 +139,10 @@ public class Player : MonoBehaviour
         }
     }
 
-    public void RegenForSeconds(int second)
+    public void RegenForSeconds(int seconds)
     {
         // Offline regen grants whole ticks, so 25 seconds at a 10 second cooldown heals 2.
-        int regenTick = (int)(second / regenCooldown);
+        int regenTick = (int)(seconds / regenCooldown);
         Heal(regenTick);
     }
 
